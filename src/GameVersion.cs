@@ -1,0 +1,22 @@
+using System.Reflection;
+
+public class GameVersion {
+    public static string VersionName = "pre-alpha";
+
+    /// <summary>
+    /// The assembly version is read once and cached.
+    /// </summary>
+    public static string _VersionName = null;
+
+    private GameVersion() {
+    }
+
+    public static string VersionNumber {
+        get {
+            if (_VersionName == null) {
+                _VersionName = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            }
+            return _VersionName;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Notified once the owning unit dies.
+/// </summary>
+public interface IDeathListener {
+    void OnDeath();
+}

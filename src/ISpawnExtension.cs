@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Receives each newly spawned object.
+/// </summary>
+public interface ISpawnExtension {
+    void OnNewSpawn(GameObject spawn);
+}

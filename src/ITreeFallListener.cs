@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Notified when a tree falls.
+/// </summary>
+public interface ITreeFallListener {
+    void OnTreeFall();
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// NoMusic is the zero value, so it is the default.
+/// </summary>
+public enum MusicTheme {
+    NoMusic,
+    MainMenu,
+    Battle,
+}

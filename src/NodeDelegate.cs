@@ -1,0 +1,7 @@
+using UnityEngine;
+using Pathfinding;
+
+/// <summary>
+/// Callback that receives a single graph node.
+/// </summary>
+public delegate void NodeDelegate(GraphNode node);

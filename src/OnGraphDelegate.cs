@@ -1,0 +1,7 @@
+using UnityEngine;
+using Pathfinding;
+
+/// <summary>
+/// Callback that receives a navigation graph.
+/// </summary>
+public delegate void OnGraphDelegate(NavGraph graph);

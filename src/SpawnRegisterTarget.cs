@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+public class SpawnRegisterTarget : MonoBehaviour, ISpawnExtension
+{
+    void ISpawnExtension.OnNewSpawn(GameObject spawn)
+    {
+        TargetManager.Instance.RegisterTarget(spawn);
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SpawnRegisterTeam : MonoBehaviour, ISpawnExtension
+{
+    public GameTeam Team;
+
+    void ISpawnExtension.OnNewSpawn(GameObject spawn)
+    {
+        TrumpManager.Instance.RegisterWithTeam(spawn, Team);
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Tank strategy choices: distant hit, follow, charge or random wander.
+/// </summary>
+public enum TankStrategy {
+    DistantHit,
+    Follow,
+    Charge,
+    RandomWander,
+}
