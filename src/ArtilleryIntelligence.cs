@@ -4,11 +4,6 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 
-public enum BehaviourMode {
-	AtEase,
-	Engaged
-}
-
 /// <summary>
 /// Picks targets for an artillery unit on a throttled detection cycle and drives the cannon
 /// steering controller from the chosen target.

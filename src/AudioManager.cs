@@ -80,7 +80,7 @@ public class AudioManager : MonoBehaviour
 
 	public void PlayMusicTheme(MusicTheme theme)
 	{
-		if (theme == MusicTheme.None)
+		if (theme == MusicTheme.NoMusic)
 		{
 			PlayNoMusic();
 		}
@@ -98,11 +98,11 @@ public class AudioManager : MonoBehaviour
 	{
 		// Each Play method does nothing when that theme is already set, so calling it again never
 		// restarts the track.
-		if (this.MusicTheme != MusicTheme.None)
+		if (this.MusicTheme != MusicTheme.NoMusic)
 		{
 			MusicAudioSource.Stop();
 			MusicAudioSource.clip = null;
-			this.MusicTheme = MusicTheme.None;
+			this.MusicTheme = MusicTheme.NoMusic;
 		}
 	}
 

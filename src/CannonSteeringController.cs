@@ -1,11 +1,5 @@
 using UnityEngine;
 
-public enum FireMode {
-	HoldFire,
-	SingleFire, 
-	ContinuoutFire
-}
-
 /// <summary>
 /// Turns high-level aiming orders into turn rates and fire commands. Each Set method clears the
 /// flags of the other modes, so only one way of aiming is in effect at a time.

@@ -1,10 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// Tank strategy choices: distant hit, follow, charge or random wander.
+/// Tank strategy choices: far follow, follow, charge or random wander.
 /// </summary>
 public enum TankStrategy {
-    DistantHit,
+    FarFollow,
     Follow,
     Charge,
     RandomWander,

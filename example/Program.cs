@@ -1,0 +1,70 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// The start: does Unity's part and plays one round as a user would. In the sandbox it picks brushes
+/// and paints units on both maps with pointer clicks, presses play, lets the battle run until the
+/// winning manager proclaims the result, and prints the banner and the stats screen.
+/// </summary>
+public static class Program
+{
+    /// <summary>A left click at a cell of a painter's 500-pixel map.</summary>
+    public static void ClickCell(string painter, int x, int z, PointerEventData.InputButton button)
+    {
+        GameObject map = GameObject.Find(painter);
+        Vector3 corner = map.transform.position;
+        PointerEventData click = new PointerEventData();
+        click.position = new Vector2(corner.x + (x + 0.5f) * 10, corner.y + (z + 0.5f) * 10);
+        click.button = button;
+        map.GetComponent<SpawnMapPainter>().Click(click);
+    }
+
+    public static void ChooseBrush(string brush)
+    {
+        GameObject.Find(brush).GetComponent<SelectableControl>().Select();
+    }
+
+    public static void Press(string button)
+    {
+        GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
+    }
+
+    public static int Main(string[] args)
+    {
+        Game.Setup(Game.AssetsFolder(), true);
+        Game.Load("Init");
+        Host.RunUntil(() => SceneManager.GetActiveScene().name == "Sandbox", 10);
+        Host.Frames(2);
+
+        ChooseBrush("RedMediumTankBrush");
+        ClickCell("RedMap", 20, 30, PointerEventData.InputButton.Left);
+        ChooseBrush("RedLightTankBrush");
+        ClickCell("RedMap", 28, 30, PointerEventData.InputButton.Left);
+        ChooseBrush("BlueHeavyTankBrush");
+        ClickCell("BlueMap", 24, 18, PointerEventData.InputButton.Left);
+        ChooseBrush("BlueAntiTankBrush");
+        ClickCell("BlueMap", 30, 20, PointerEventData.InputButton.Left);
+        Host.Frame();
+        Console.WriteLine(GameObject.Find("RedInfo").GetComponent<Text>().text.Replace("\n", ", "));
+        Console.WriteLine(GameObject.Find("BlueInfo").GetComponent<Text>().text.Replace("\n", ", "));
+
+        Press("Play");
+        Host.RunUntil(() => SceneManager.GetActiveScene().name.StartsWith("MainGame", StringComparison.Ordinal), 10);
+        bool ended = Host.RunUntil(() => TrumpManager.Instance.AlreadyProclaimed, 600);
+        Text banner = GameObject.Find("BannerText") == null ? null : GameObject.Find("BannerText").GetComponent<Text>();
+        Console.WriteLine("Battle ended: " + ended + " after " + Time.time.ToString("F1") + " s; banner: " + (banner == null ? "" : banner.text));
+
+        Host.RunUntil(() => SceneManager.GetActiveScene().name == "GamePlayStats", 30);
+        Host.Frames(2);
+        foreach (string name in new[] { "StatsHeader", "StatsRed", "StatsBlue", "SummaryRed", "SummaryBlue", "SummaryTie" })
+        {
+            GameObject text = GameObject.Find(name);
+            Console.WriteLine(name + ":\n" + (text == null ? "(missing)" : text.GetComponent<Text>().text));
+        }
+        return SceneManager.GetActiveScene().name == "GamePlayStats" && Host.Exceptions.Count == 0 ? 0 : 1;
+    }
+}

@@ -1,0 +1,300 @@
+// Replacement for the A* pathfinding library's AstarPath and grid graph: one grid of nodes around a
+// centre, scanned with the engine's physics (a node is unwalkable where an obstacle collider overlaps
+// it), searched with A* over walkable nodes, and updated through the game's IUpdatableGraph.
+using System.Collections.Generic;
+using System.Linq;
+using Pathfinding;
+using UnityEngine;
+
+public class AstarPath : MonoBehaviour
+{
+    public static AstarPath active;
+
+    public Vector3 center = Vector3.zero;
+    public int width = 100;
+    public int depth = 100;
+    public float nodeSize = 1;
+    public float collisionHeight = 2;
+    public LayerMask obstacleMask;
+    public NumNeighbours neighbours = NumNeighbours.Eight;
+    public Heuristic heuristic = Heuristic.Euclidean;
+
+    private GridGraph Graph;
+
+    public NavGraph graph
+    {
+        get
+        {
+            if (Graph == null)
+            {
+                Scan();
+            }
+            return Graph;
+        }
+    }
+
+    private void Awake()
+    {
+        active = this;
+    }
+
+    private void Start()
+    {
+        if (Graph == null)
+        {
+            Scan();
+        }
+    }
+
+    private void OnDestroy()
+    {
+        if (active == this)
+        {
+            active = null;
+        }
+    }
+
+    public void Scan()
+    {
+        Graph = new GridGraph(this);
+    }
+
+    public void UpdateGraphs(GraphUpdateObject ob)
+    {
+        IUpdatableGraph updatable = (IUpdatableGraph)graph;
+        updatable.UpdateAreaInit(ob);
+        updatable.UpdateArea(ob);
+    }
+
+    internal void FindPath(Path p)
+    {
+        ABPath ab = p as ABPath;
+        p.PipelineState = PathState.Processing;
+        GridGraph g = (GridGraph)graph;
+        GraphNode start = g.GetNearest(ab.startPoint);
+        GraphNode end = g.GetNearest(ab.endPoint);
+        if (start == null || end == null)
+        {
+            p.Fail("No walkable node near the start or the end");
+        }
+        else if (!g.Search(start, end, p, heuristic))
+        {
+            p.Fail("No route from the start to the end");
+        }
+        else
+        {
+            p.CompleteState = PathCompleteState.Complete;
+        }
+        p.PipelineState = PathState.Returned;
+    }
+}
+
+namespace Pathfinding
+{
+    internal class GridGraph : NavGraph, IUpdatableGraph
+    {
+        private readonly AstarPath Owner;
+        private readonly GraphNode[,] Nodes;
+
+        internal GridGraph(AstarPath owner)
+        {
+            Owner = owner;
+            Nodes = new GraphNode[owner.width, owner.depth];
+            for (int x = 0; x < owner.width; x++)
+            {
+                for (int z = 0; z < owner.depth; z++)
+                {
+                    GraphNode node = new GraphNode(this, x, z);
+                    node.position = (Int3)NodePosition(x, z);
+                    node.Walkable = true;
+                    Nodes[x, z] = node;
+                }
+            }
+            Rescan(AllNodes);
+        }
+
+        private IEnumerable<GraphNode> AllNodes { get { return Nodes.Cast<GraphNode>(); } }
+
+        private Vector3 NodePosition(int x, int z)
+        {
+            Vector3 p = Owner.center + new Vector3((x - Owner.width / 2.0f + 0.5f) * Owner.nodeSize, 0, (z - Owner.depth / 2.0f + 0.5f) * Owner.nodeSize);
+            Terrain terrain = Terrain.activeTerrain;
+            p.y = terrain == null ? Owner.center.y : terrain.SampleHeight(p) + terrain.transform.position.y;
+            return p;
+        }
+
+        private Bounds Cell(GraphNode node)
+        {
+            Vector3 p = (Vector3)node.position;
+            return new Bounds(p + Vector3.up * (Owner.collisionHeight / 2), new Vector3(Owner.nodeSize, Owner.collisionHeight, Owner.nodeSize));
+        }
+
+        /// <summary>Marks the nodes walkable unless an obstacle collider overlaps their cell.</summary>
+        private void Rescan(IEnumerable<GraphNode> nodes)
+        {
+            List<GraphNode> list = nodes.ToList();
+            if (list.Count == 0)
+            {
+                return;
+            }
+            Bounds area = Cell(list[0]);
+            foreach (GraphNode node in list)
+            {
+                area.Encapsulate(Cell(node));
+            }
+            Collider[] obstacles = Physics.OverlapSphere(area.center, area.extents.magnitude, Owner.obstacleMask, QueryTriggerInteraction.Ignore);
+            List<Bounds> boxes = obstacles.Select(c => c.bounds).ToList();
+            foreach (GraphNode node in list)
+            {
+                Bounds cell = Cell(node);
+                node.Walkable = !boxes.Any(b => b.Intersects(cell));
+            }
+        }
+
+        private IEnumerable<GraphNode> NodesIn(Bounds bounds)
+        {
+            return AllNodes.Where(n =>
+            {
+                Vector3 p = (Vector3)n.position;
+                return p.x >= bounds.min.x && p.x <= bounds.max.x && p.z >= bounds.min.z && p.z <= bounds.max.z;
+            });
+        }
+
+        internal override GraphNode GetNearest(Vector3 position)
+        {
+            return AllNodes.Where(n => n.Walkable).OrderBy(n => (((Vector3)n.position) - position).sqrMagnitude).FirstOrDefault();
+        }
+
+        internal List<GraphNode> Neighbours(GraphNode node)
+        {
+            List<GraphNode> result = new List<GraphNode>();
+            if (!node.Walkable)
+            {
+                return result;
+            }
+            for (int dx = -1; dx <= 1; dx++)
+            {
+                for (int dz = -1; dz <= 1; dz++)
+                {
+                    bool diagonal = dx != 0 && dz != 0;
+                    if ((dx == 0 && dz == 0) || (diagonal && Owner.neighbours == NumNeighbours.Four))
+                    {
+                        continue;
+                    }
+                    GraphNode other = At(node.X + dx, node.Z + dz);
+                    // A diagonal step may not cut the corner of an unwalkable node.
+                    if (other == null || !other.Walkable || (diagonal && !(Walkable(node.X + dx, node.Z) && Walkable(node.X, node.Z + dz))))
+                    {
+                        continue;
+                    }
+                    result.Add(other);
+                }
+            }
+            return result;
+        }
+
+        private GraphNode At(int x, int z)
+        {
+            return x < 0 || z < 0 || x >= Owner.width || z >= Owner.depth ? null : Nodes[x, z];
+        }
+
+        private bool Walkable(int x, int z)
+        {
+            GraphNode n = At(x, z);
+            return n != null && n.Walkable;
+        }
+
+        private static float Estimate(GraphNode a, GraphNode b, Heuristic heuristic)
+        {
+            Vector3 d = (Vector3)a.position - (Vector3)b.position;
+            float dx = Mathf.Abs(d.x);
+            float dz = Mathf.Abs(d.z);
+            switch (heuristic)
+            {
+                case Heuristic.Manhattan:
+                    return dx + dz;
+                case Heuristic.DiagonalManhattan:
+                    return Mathf.Max(dx, dz) + (Mathf.Sqrt(2) - 1) * Mathf.Min(dx, dz);
+                case Heuristic.None:
+                    return 0;
+                default:
+                    return d.magnitude;
+            }
+        }
+
+        /// <summary>A* from start to end; fills the path's nodes and points.</summary>
+        internal bool Search(GraphNode start, GraphNode end, Path p, Heuristic heuristic)
+        {
+            Dictionary<GraphNode, float> cost = new Dictionary<GraphNode, float>();
+            Dictionary<GraphNode, GraphNode> from = new Dictionary<GraphNode, GraphNode>();
+            HashSet<GraphNode> closed = new HashSet<GraphNode>();
+            PriorityQueue<GraphNode, float> open = new PriorityQueue<GraphNode, float>();
+            cost[start] = 0;
+            open.Enqueue(start, Estimate(start, end, heuristic));
+            while (open.Count > 0)
+            {
+                GraphNode current = open.Dequeue();
+                if (current == end)
+                {
+                    List<GraphNode> nodes = new List<GraphNode>();
+                    for (GraphNode n = end; n != null; n = from.ContainsKey(n) ? from[n] : null)
+                    {
+                        nodes.Add(n);
+                    }
+                    nodes.Reverse();
+                    p.path = nodes;
+                    p.vectorPath = nodes.Select(n => (Vector3)n.position).ToList();
+                    return true;
+                }
+                if (!closed.Add(current))
+                {
+                    continue;
+                }
+                foreach (GraphNode next in Neighbours(current))
+                {
+                    float g = cost[current] + Vector3.Distance((Vector3)current.position, (Vector3)next.position);
+                    float known;
+                    if (!closed.Contains(next) && (!cost.TryGetValue(next, out known) || g < known))
+                    {
+                        cost[next] = g;
+                        from[next] = current;
+                        open.Enqueue(next, g + Estimate(next, end, heuristic));
+                    }
+                }
+            }
+            return false;
+        }
+
+        public GraphUpdateThreading CanUpdateAsync(GraphUpdateObject o)
+        {
+            return GraphUpdateThreading.UnityThread;
+        }
+
+        public void UpdateAreaInit(GraphUpdateObject o)
+        {
+        }
+
+        public void UpdateArea(GraphUpdateObject o)
+        {
+            List<GraphNode> nodes = NodesIn(o.bounds).ToList();
+            if (o.trackChangedNodes)
+            {
+                foreach (GraphNode node in nodes)
+                {
+                    o.Backup.Add(new KeyValuePair<GraphNode, bool>(node, node.Walkable));
+                }
+            }
+            if (o.updatePhysics)
+            {
+                Rescan(nodes);
+            }
+            if (o.modifyWalkability)
+            {
+                foreach (GraphNode node in nodes)
+                {
+                    node.Walkable = o.setWalkability;
+                }
+            }
+        }
+    }
+}

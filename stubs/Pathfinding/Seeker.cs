@@ -1,0 +1,38 @@
+// Replacement for the A* pathfinding library's Seeker: makes paths for its unit and has the active
+// AstarPath search them; the callback comes once per request, also for a path that fails.
+using Pathfinding;
+using UnityEngine;
+
+public class Seeker : MonoBehaviour
+{
+    private Path LastPath;
+
+    public ABPath GetNewPath(Vector3 start, Vector3 end)
+    {
+        return ABPath.Construct(start, end);
+    }
+
+    public Path StartPath(Path p, OnPathDelegate callback, int graphMask)
+    {
+        LastPath = p;
+        if (AstarPath.active == null)
+        {
+            p.Fail("No AstarPath object in the scene");
+        }
+        else
+        {
+            AstarPath.active.FindPath(p);
+        }
+        if (callback != null)
+        {
+            callback(p);
+        }
+        return p;
+    }
+
+    /// <summary>Drops this seeker's claim on its last path.</summary>
+    public void ReleaseClaimedPath()
+    {
+        LastPath = null;
+    }
+}
