@@ -236,7 +236,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The collider under the wheel: another object's collider, else the ground.</summary>
+        /// <summary>The collider under the wheel: another object's collider, else the terrain.</summary>
         public bool GetGroundHit(out WheelHit hit)
         {
             hit = new WheelHit();
@@ -244,7 +244,7 @@ namespace UnityEngine
             Rigidbody own = attachedRigidbody;
             foreach (Collider c in Physics.s_Colliders)
             {
-                if (c.Live && c.Solid && !c.isTrigger && c.attachedRigidbody != own || c.Live && c.Solid && !c.isTrigger && own == null)
+                if (c.Live && c.Solid && !c.isTrigger && (own == null || c.attachedRigidbody != own))
                 {
                     Bounds b = c.bounds;
                     if (bottom.x >= b.min.x && bottom.x <= b.max.x && bottom.z >= b.min.z && bottom.z <= b.max.z
@@ -258,10 +258,11 @@ namespace UnityEngine
                 }
             }
             float ground = Physics.GroundHeight(bottom);
-            if (bottom.y <= ground + 0.05f)
+            Terrain terrain = Terrain.activeTerrain;
+            TerrainCollider terrainCollider = terrain == null ? null : terrain.GetComponent<TerrainCollider>();
+            if (terrainCollider != null && bottom.y <= ground + 0.05f)
             {
-                Terrain terrain = Terrain.activeTerrain;
-                hit.collider = terrain == null ? null : terrain.GetComponent<TerrainCollider>();
+                hit.collider = terrainCollider;
                 hit.point = new Vector3(bottom.x, ground, bottom.z);
                 hit.normal = Vector3.up;
                 return true;

@@ -798,7 +798,8 @@ namespace UnityEngine
 
         private static void ProcessSceneLoads()
         {
-            while (s_SceneLoads.Count > 0)
+            // A load asked for while this one is built waits for the next frame.
+            for (int pending = s_SceneLoads.Count; pending > 0; pending--)
             {
                 string sceneName = s_SceneLoads.Dequeue();
                 foreach (GameObject go in LiveObjects())
