@@ -166,7 +166,7 @@ public static class Scenes
             ColorOnLevel color = go.AddComponent<ColorOnLevel>();
             color.Level = level;
             color.UnlockedColor = Color.yellow;
-            go.AddComponent<Image>();
+            go.AddComponent<RawImage>().color = Color.gray;
             GameManagerAction action = go.AddComponent<GameManagerAction>();
             action.MethodName = "GoToCampaignLevel";
             int chosen = level;
