@@ -33,6 +33,8 @@ namespace UnityEngine
             Random.InitState(0);
             Application.dataPath = ".";
             Application.targetFrameRate = -1;
+            Screen.width = 1920;
+            Screen.height = 1080;
             QuitRequested = false;
             Exceptions.Clear();
         }
