@@ -262,6 +262,8 @@ public static class Scenes
             control.SelectEvent.AddListener(() => painter.SetBrush(brush));
             control.SelectEvent.AddListener(() => previewLoader.ShowPreviewPanel(brush));
             control.UnselectEvent.AddListener(painter.UnsetBrush);
+            go.AddComponent<Animator>();
+            go.AddComponent<AnimationOnSelected>();
             go.AddComponent<ButtonColorOnSelection>().SelectNormalColor = Color.yellow;
             go.AddComponent<ImageColorOnSelected>().SelectColor = Color.yellow;
             GameObject label = Element(go, "Label", 0, 0, 70, 60);
@@ -280,7 +282,9 @@ public static class Scenes
         else
         {
             ActionButton(canvas, "Save", "SaveSandbox", 110);
-            ActionButton(canvas, "Load", "LoadSandbox", 70);
+            Button load = ActionButton(canvas, "Load", "LoadSandbox", 70);
+            load.onClick.AddListener(painters[GameTeam.TeamRed].RefreshEditor);
+            load.onClick.AddListener(painters[GameTeam.TeamBlue].RefreshEditor);
             Element(canvas, "PlayCount", 200, 150, 100, 30).AddComponent<GameManagerAction>().MethodName = "SetupSandboxPlayCount";
             canvas.transform.Find("PlayCount").GetComponent<GameManagerAction>().ConvertToInt = true;
             Element(canvas, "SuperSpeed", 200, 110, 100, 30).AddComponent<GameManagerAction>().MethodName = "SetupSandboxSuperSpeed";

@@ -1,0 +1,206 @@
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>J2 and J3: editing the sandbox maps with brushes and painters, and saving and loading them.</summary>
+public class SandboxTests
+{
+    private static PointerEventData Pointer(string painter, int x, int z, PointerEventData.InputButton button)
+    {
+        Vector3 corner = GameObject.Find(painter).transform.position;
+        return new PointerEventData { position = new Vector2(corner.x + x * 10 + 5, corner.y + z * 10 + 5), button = button };
+    }
+
+    [Fact]
+    public void BrushButtonsPickThePaintersBrushAndPaintingAndErasingChangeTheMap()
+    {
+        World.StartIn("Sandbox");
+        SpawnMapPainter painter = World.Find<SpawnMapPainter>("RedMap");
+        SelectableControl medium = World.Find<SelectableControl>("RedMediumTankBrush");
+        SelectableControl light = World.Find<SelectableControl>("RedLightTankBrush");
+        medium.Select();
+        Assert.Equal(UnitType.MediumTank, painter.CurrentBrush.UnitIdent.UnitType);
+        light.Select();
+        Assert.False(medium.Selected);
+        Assert.Equal(UnitType.LightTank, painter.CurrentBrush.UnitIdent.UnitType);
+        Assert.Equal(Color.yellow, light.GetComponent<Button>().colors.normalColor);
+        Assert.Equal(Color.white, medium.GetComponent<Button>().colors.normalColor);
+        Assert.Equal(Color.yellow, light.GetComponent<Image>().color);
+        Assert.Equal(Color.yellow, light.transform.Find("Label").GetComponent<Text>().color);
+        Assert.True(light.GetComponent<Animator>().GetBool("Selected"));
+        Assert.False(medium.GetComponent<Animator>().GetBool("Selected"));
+
+        painter.Drag(Pointer("RedMap", 0, 0, PointerEventData.InputButton.Left));
+        painter.Drag(Pointer("RedMap", 1, 1, PointerEventData.InputButton.Left));
+        painter.Drag(Pointer("RedMap", 2, 0, PointerEventData.InputButton.Left));
+        painter.EndDrag(Pointer("RedMap", 2, 0, PointerEventData.InputButton.Left));
+        Host.Frame();
+        SpawnMapEditor editor = GameManager.Instance.RedSandboxMapEditor;
+        Assert.Equal(2, editor.UnitCount);
+        Assert.Equal(2, painter.transform.childCount);
+        Assert.Equal("UNITS ADDED: 2\nMONEY SPENT: 200", World.Find<Text>("RedInfo").text);
+
+        painter.Drag(Pointer("RedMap", 3, 1, PointerEventData.InputButton.Right));
+        painter.Drag(Pointer("RedMap", 0, 0, PointerEventData.InputButton.Middle));
+        Host.Frame();
+        Assert.Equal(0, editor.UnitCount);
+        Assert.Equal(0, painter.transform.childCount);
+
+        light.Unselect();
+        painter.Click(Pointer("RedMap", 5, 5, PointerEventData.InputButton.Left));
+        Assert.Equal(0, editor.UnitCount);
+        Assert.Null(painter.CurrentBrush);
+    }
+
+    [Fact]
+    public void TheEditorRefusesCellsOutsideTheGridTakenCellsAndUnitsPastItsLimit()
+    {
+        World.Setup();
+        SpawnMapEditor editor = new GameObject("Map").AddComponent<SpawnMapEditor>();
+        editor.Clear(10, 10);
+        SpawnMapBrush brush = ScriptableObject.CreateInstance<SpawnMapBrush>();
+        brush.Width = 3;
+        brush.Height = 2;
+        Assert.Null(editor.Draw(brush, 8, 0));
+        Assert.Null(editor.Draw(brush, -1, 0));
+        Assert.NotNull(editor.Draw(brush, 0, 0));
+        Assert.Null(editor.Draw(brush, 2, 1));
+        Assert.False(editor.AreaEmpty(2, 1, 1, 1));
+        Assert.True(editor.AreaEmpty(3, 0, 1, 1));
+        editor.UnitLimit = 2;
+        Assert.NotNull(editor.Draw(brush, 3, 0));
+        Assert.Null(editor.Draw(brush, 6, 0));
+        Assert.Equal(0, editor.UnitCountLeft);
+        editor.NoUnitLimit();
+        Assert.Equal(-1, editor.UnitCountLeft);
+        Assert.NotNull(editor.Draw(brush, 6, 0));
+        Assert.Null(editor.Erase(9, 9));
+        Assert.Same(editor.Units[1], editor.Erase(5, 1));
+        Assert.True(editor.AreaEmpty(3, 0, 3, 2));
+    }
+
+    [Fact]
+    public void PainterClearEmptiesTheMapAndRefreshShowsTheEditorsUnits()
+    {
+        World.StartIn("Sandbox");
+        SpawnMapPainter painter = World.Find<SpawnMapPainter>("BlueMap");
+        SpawnMapEditor editor = GameManager.Instance.BlueSandboxMapEditor;
+        SpawnMapBrush brush = GameManager.Instance.Brushes[7].Brush;
+        editor.Draw(brush, 10, 10);
+        editor.Draw(brush, 20, 20);
+        painter.RefreshEditor();
+        Host.Frame();
+        Assert.Equal(2, painter.transform.childCount);
+        RectTransform pixel = (RectTransform)painter.transform.GetChild(0);
+        Assert.Equal(new Vector2(0.2f, 0.2f), pixel.anchorMin);
+        Assert.Equal(new Vector2(0.24f, 0.24f), pixel.anchorMax);
+
+        painter.Clear();
+        Host.Frame();
+        Assert.Equal(0, editor.UnitCount);
+        Assert.Equal(0, painter.transform.childCount);
+    }
+
+    [Fact]
+    public void ThePreviewPanelShowsTheBrushesUnitFrozenAndSpinningUntilEscape()
+    {
+        World.StartIn("Sandbox");
+        World.Find<SelectableControl>("BlueHeavyTankBrush").Select();
+        Host.Frame();
+        PreviewPanelLoader panel = World.Find<PreviewPanelLoader>("PreviewPanel");
+        UnitPreviewLoader loader = panel.UnitContainer.GetComponent<UnitPreviewLoader>();
+        GameObject preview = loader.CurrentPreview;
+        Assert.True(preview.transform.parent == loader.transform);
+        Assert.True(preview.GetComponent<Rigidbody>().isKinematic);
+        Assert.Null(preview.GetComponent<TankIntelligence>());
+        Quaternion before = preview.transform.rotation;
+        Host.Frames(30);
+        Assert.Equal(10, Quaternion.Angle(before, preview.transform.rotation), 1);
+
+        Assert.Equal("Tiger Tank", panel.TitleText.text);
+        Assert.Equal(Color.blue, panel.TitleText.color);
+        Assert.Equal("Unit class:\nArmour:\nFire damage:\nFire RPM:\nFire range:\nTurret speed:\nSpeed:\nCost:", panel.DescriptionHeaderText.text);
+        Assert.Equal("Heavy tank\n400\n100\n20\n65 meters\n30 deg / sec\nSlow\n400", panel.DescriptionContentText.text);
+
+        World.Find<SelectableControl>("RedLandMineBrush").Select();
+        Host.Frame();
+        Assert.True(preview == null);
+        Assert.Equal("TM-41 Landmine", panel.TitleText.text);
+        Assert.Equal(Color.red, panel.DescriptionContentText.color);
+        Assert.Equal("Unit class:\nDamage:\nCost:", panel.DescriptionHeaderText.text);
+        Assert.Equal("Landmine\n300 over 4 meters\n25", panel.DescriptionContentText.text);
+
+        Host.PressKey("escape");
+        Host.Frame();
+        Host.Frame();
+        Assert.False(panel.gameObject.activeSelf);
+        Assert.False(loader.Loaded);
+        Assert.Equal(0, loader.transform.childCount);
+    }
+
+    [Fact]
+    public void SavedSandboxesLoadBackIntoBothEditorsAndThePainters()
+    {
+        World.StartIn("Sandbox");
+        GameManager manager = GameManager.Instance;
+        Assert.False(manager.IsReadyToPlay);
+        manager.RedSandboxMapEditor.Draw(manager.Brushes[2].Brush, 5, 5);
+        Assert.False(manager.IsReadyToPlay);
+        manager.BlueSandboxMapEditor.Draw(manager.Brushes[9].Brush, 40, 40);
+        manager.BlueSandboxMapEditor.Draw(manager.Brushes[11].Brush, 1, 1);
+        Assert.True(manager.IsReadyToPlay);
+        string file = Path.Combine(Application.dataPath, "Mine");
+        manager.SaveSandboxWithName(file);
+        manager.SaveSandboxWithName("");
+        Assert.True(File.Exists("Sandbox.save"));
+        File.Delete("Sandbox.save");
+
+        World.Find<SpawnMapPainter>("RedMap").Clear();
+        World.Find<SpawnMapPainter>("BlueMap").Clear();
+        manager.SetupSaveGame(file);
+        Program.Press("Load");
+        Host.Frame();
+        Assert.Equal(UnitType.HeavyTank, manager.RedSandboxMapEditor.Units.Single().Brush.UnitIdent.UnitType);
+        Assert.Equal(5, manager.RedSandboxMapEditor.Units.Single().X);
+        Assert.Equal(new[] { UnitType.AntiTank, UnitType.LandMine }, manager.BlueSandboxMapEditor.Units.Select(u => u.Brush.UnitIdent.UnitType));
+        Assert.Equal(1, World.Find<SpawnMapPainter>("RedMap").transform.childCount);
+        Assert.Equal(2, World.Find<SpawnMapPainter>("BlueMap").transform.childCount);
+    }
+
+    [Fact]
+    public void AnOldFormatSaveLoadsWithEachUnitsTypeTeamAndCentre()
+    {
+        World.Setup();
+        SaveGame legacy = new SaveGame();
+        legacy.Teams = new[]
+        {
+            new SaveGameTeam { TeamName = "Blue", Units = new[] { new SaveGameUnit { X = 4, Y = 6, Width = 2, Height = 2, PrefabAssetName = "Prefabs/Blue/Artillery/Gun" } } },
+            new SaveGameTeam { TeamName = "Red", Units = new[]
+            {
+                new SaveGameUnit { X = 10, Y = 0, Width = 3, Height = 1, PrefabAssetName = "Prefabs/Red/HeavyTank/KV" },
+                new SaveGameUnit { X = 0, Y = 0, Width = 1, Height = 1, PrefabAssetName = "Prefabs/Red/Mine/Mine" },
+            } },
+        };
+        string file = Path.Combine(Application.dataPath, "Old");
+        using (FileStream stream = File.Create(file + ".save"))
+        {
+#pragma warning disable SYSLIB0011
+            new BinaryFormatter().Serialize(stream, legacy);
+#pragma warning restore SYSLIB0011
+        }
+
+        SandboxSave save = SaveManager.Instance.LoadSandbox(file);
+        SpawnMap.Entry artillery = save.BlueMap.Units.Single();
+        Assert.Equal(GameTeam.TeamBlue, artillery.UnitIdent.TeamIdent);
+        Assert.Equal(UnitType.Artillery, artillery.UnitIdent.UnitType);
+        Assert.Equal(new Vector2(5, 7), new Vector2(artillery.X, artillery.Z));
+        Assert.Equal(new[] { UnitType.HeavyTank, UnitType.LandMine }, save.RedMap.Units.Select(u => u.UnitIdent.UnitType));
+        Assert.Equal(11.5f, save.RedMap.Units[0].X);
+        Assert.All(save.RedMap.Units, u => Assert.Equal(GameTeam.TeamRed, u.UnitIdent.TeamIdent));
+        Assert.Equal(50, save.RedMap.Width);
+    }
+}
