@@ -316,7 +316,7 @@ public static class Scenes
         List<TreeInstance> trees = new List<TreeInstance>();
         for (int i = 0; i < 12; i++)
         {
-            float x = 0.3f + 0.4f * (i % 2);
+            float x = 0.4f + 0.2f * (i % 2);
             trees.Add(new TreeInstance { position = new Vector3(x, 0, 0.2f + 0.05f * i), widthScale = 1, heightScale = 1, color = Color.white, prototypeIndex = 0 });
         }
         data.treeInstances = trees.ToArray();

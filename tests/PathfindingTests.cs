@@ -29,8 +29,7 @@ public class PathfindingTests
     {
         steering.SetTargetDirection(Vector3.forward);
         steering.SetTargetPosition(target);
-        Host.Frame();
-        Assert.NotNull(steering.Path);
+        Assert.True(Host.RunUntil(() => steering.Path != null, 1));
         return steering.Path;
     }
 

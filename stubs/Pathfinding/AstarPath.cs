@@ -20,6 +20,7 @@ public class AstarPath : MonoBehaviour
     public Heuristic heuristic = Heuristic.Euclidean;
 
     private GridGraph Graph;
+    private readonly List<KeyValuePair<Path, OnPathDelegate>> Pending = new List<KeyValuePair<Path, OnPathDelegate>>();
 
     public NavGraph graph
     {
@@ -54,6 +55,27 @@ public class AstarPath : MonoBehaviour
         }
     }
 
+    internal void Queue(Path p, OnPathDelegate callback)
+    {
+        p.PipelineState = PathState.PathQueue;
+        Pending.Add(new KeyValuePair<Path, OnPathDelegate>(p, callback));
+    }
+
+    /// <summary>Searches the queued paths and hands each back to its callback.</summary>
+    private void Update()
+    {
+        List<KeyValuePair<Path, OnPathDelegate>> queued = new List<KeyValuePair<Path, OnPathDelegate>>(Pending);
+        Pending.Clear();
+        foreach (KeyValuePair<Path, OnPathDelegate> request in queued)
+        {
+            FindPath(request.Key);
+            if (request.Value != null)
+            {
+                request.Value(request.Key);
+            }
+        }
+    }
+
     public void Scan()
     {
         Graph = new GridGraph(this);
@@ -66,7 +88,7 @@ public class AstarPath : MonoBehaviour
         updatable.UpdateArea(ob);
     }
 
-    internal void FindPath(Path p)
+    private void FindPath(Path p)
     {
         ABPath ab = p as ABPath;
         p.PipelineState = PathState.Processing;

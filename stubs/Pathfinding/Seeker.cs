@@ -12,20 +12,21 @@ public class Seeker : MonoBehaviour
         return ABPath.Construct(start, end);
     }
 
+    /// <summary>Queues the path on the active AstarPath, which searches it and calls back on its next update.</summary>
     public Path StartPath(Path p, OnPathDelegate callback, int graphMask)
     {
         LastPath = p;
         if (AstarPath.active == null)
         {
             p.Fail("No AstarPath object in the scene");
+            if (callback != null)
+            {
+                callback(p);
+            }
         }
         else
         {
-            AstarPath.active.FindPath(p);
-        }
-        if (callback != null)
-        {
-            callback(p);
+            AstarPath.active.Queue(p, callback);
         }
         return p;
     }
