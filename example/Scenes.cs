@@ -43,7 +43,8 @@ public static class Scenes
         return go;
     }
 
-    private static void Activate()
+    /// <summary>Activates the objects made since the last activation, as a loaded scene does.</summary>
+    public static void Activate()
     {
         foreach (GameObject go in Pending.ToArray())
         {
@@ -304,10 +305,11 @@ public static class Scenes
         Activate();
     }
 
-    /// <summary>A battle: terrain with trees, the path grid, both teams' spawn points and the winning manager.</summary>
-    private static void Battle()
+    /// <summary>A flat terrain 200 metres wide around the origin, with a row of trees on each side.</summary>
+    public static GameObject Field()
     {
         GameObject terrainObject = Root("Terrain");
+        terrainObject.layer = LayerMask.NameToLayer("Environment");
         terrainObject.transform.position = new Vector3(-100, 0, -100);
         TerrainData data = new TerrainData();
         data.heightmapResolution = 65;
@@ -323,9 +325,17 @@ public static class Scenes
         terrainObject.AddComponent<Terrain>().terrainData = data;
         terrainObject.AddComponent<TerrainCollider>().terrainData = data;
         terrainObject.AddComponent<TerrainController>();
-        TerrainTreeController treeController = terrainObject.AddComponent<TerrainTreeController>();
-        treeController.PreAddCenter = Vector3.zero;
-        treeController.PreAddRadius = 100;
+        terrainObject.AddComponent<TerrainTreeController>().UsePreAdd = false;
+        return terrainObject;
+    }
+
+    /// <summary>A battle: terrain with trees, the path grid, both teams' spawn points and the winning manager.</summary>
+    private static void Battle()
+    {
+        GameObject terrainObject = Field();
+        terrainObject.GetComponent<TerrainTreeController>().UsePreAdd = true;
+        terrainObject.GetComponent<TerrainTreeController>().PreAddCenter = Vector3.zero;
+        terrainObject.GetComponent<TerrainTreeController>().PreAddRadius = 100;
 
         GameObject grid = Root("AstarPath");
         AstarPath astar = grid.AddComponent<AstarPath>();

@@ -126,6 +126,20 @@ namespace UnityEngine
         public TerrainData terrainData;
         internal override bool Solid { get { return false; } }
 
+        /// <summary>A trunk of 1 by 8 metres, scaled, for each tree instance of full size.</summary>
+        internal IEnumerable<Bounds> TreeBounds()
+        {
+            if (terrainData == null)
+            {
+                return new Bounds[0];
+            }
+            return terrainData.treeInstances.Where(t => t.heightScale > 0.01f && t.widthScale > 0.01f).Select(t =>
+            {
+                Vector3 foot = transform.position + Vector3.Scale(terrainData.size, t.position);
+                return new Bounds(foot + Vector3.up * 4 * t.heightScale, new Vector3(t.widthScale, 8 * t.heightScale, t.widthScale));
+            });
+        }
+
         public override Bounds bounds
         {
             get
@@ -570,26 +584,41 @@ namespace UnityEngine
             List<RaycastHit> hits = new List<RaycastHit>();
             foreach (Collider c in s_Colliders)
             {
-                if (!Queryable(c, layerMask, query))
+                TerrainCollider terrain = c as TerrainCollider;
+                if (terrain != null && c.Live && (layerMask & (1 << c.gameObject.layer)) != 0)
                 {
-                    continue;
+                    // A terrain is hit by the trees standing on it.
+                    RaycastHit[] trees = terrain.TreeBounds().Select(b => Cast(origin, radius, direction, maxDistance, b, c))
+                        .Where(h => h.collider != null).OrderBy(h => h.distance).Take(1).ToArray();
+                    hits.AddRange(trees);
                 }
-                Bounds b = c.bounds;
-                // A sphere that starts inside a collider does not hit it.
-                if (b.SqrDistance(origin) <= radius * radius)
+                else if (Queryable(c, layerMask, query))
                 {
-                    continue;
+                    RaycastHit hit = Cast(origin, radius, direction, maxDistance, c.bounds, c);
+                    if (hit.collider != null)
+                    {
+                        hits.Add(hit);
+                    }
                 }
-                float distance = Sweep(origin, direction, radius, b, maxDistance);
-                if (distance < 0)
-                {
-                    continue;
-                }
-                Vector3 center = origin + direction * distance;
-                Vector3 point = b.ClosestPoint(center);
-                hits.Add(new RaycastHit { point = point, normal = (center - point).normalized, distance = distance, collider = c });
             }
             return hits.ToArray();
+        }
+
+        private static RaycastHit Cast(Vector3 origin, float radius, Vector3 direction, float maxDistance, Bounds b, Collider c)
+        {
+            // A sphere that starts inside a collider does not hit it.
+            if (b.SqrDistance(origin) <= radius * radius)
+            {
+                return new RaycastHit();
+            }
+            float distance = Sweep(origin, direction, radius, b, maxDistance);
+            if (distance < 0)
+            {
+                return new RaycastHit();
+            }
+            Vector3 center = origin + direction * distance;
+            Vector3 point = b.ClosestPoint(center);
+            return new RaycastHit { point = point, normal = (center - point).normalized, distance = distance, collider = c };
         }
 
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction query)

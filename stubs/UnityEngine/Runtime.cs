@@ -535,19 +535,21 @@ namespace UnityEngine
             }
         }
 
+        private static bool IsList(Type t)
+        {
+            return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
+        }
+
         private static bool IsSerializable(Type t)
         {
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t))
             {
                 return true;
             }
-            if (t.IsArray)
+            if (t.IsArray || IsList(t))
             {
-                return t.GetArrayRank() == 1 && IsSerializable(t.GetElementType());
-            }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
-            {
-                return IsSerializable(t.GetGenericArguments()[0]);
+                Type element = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+                return (!t.IsArray || t.GetArrayRank() == 1) && !element.IsArray && !IsList(element) && IsSerializable(element);
             }
             return t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly
                 && !t.IsAbstract && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t);
