@@ -145,13 +145,7 @@ namespace Pathfinding
             return p;
         }
 
-        private Bounds Cell(GraphNode node)
-        {
-            Vector3 p = (Vector3)node.position;
-            return new Bounds(p + Vector3.up * (Owner.collisionHeight / 2), new Vector3(Owner.nodeSize, Owner.collisionHeight, Owner.nodeSize));
-        }
-
-        /// <summary>Marks the nodes walkable unless an obstacle collider overlaps their cell.</summary>
+        /// <summary>Marks the nodes walkable unless an obstacle collider comes within half a node of them.</summary>
         private void Rescan(IEnumerable<GraphNode> nodes)
         {
             List<GraphNode> list = nodes.ToList();
@@ -159,17 +153,19 @@ namespace Pathfinding
             {
                 return;
             }
-            Bounds area = Cell(list[0]);
+            Bounds area = new Bounds((Vector3)list[0].position, Vector3.zero);
             foreach (GraphNode node in list)
             {
-                area.Encapsulate(Cell(node));
+                area.Encapsulate((Vector3)node.position);
             }
-            Collider[] obstacles = Physics.OverlapSphere(area.center, area.extents.magnitude, Owner.obstacleMask, QueryTriggerInteraction.Ignore);
+            float radius = Owner.nodeSize / 2;
+            Collider[] obstacles = Physics.OverlapSphere(area.center, area.extents.magnitude + radius + Owner.collisionHeight, Owner.obstacleMask, QueryTriggerInteraction.Ignore);
             List<Bounds> boxes = obstacles.Select(c => c.bounds).ToList();
             foreach (GraphNode node in list)
             {
-                Bounds cell = Cell(node);
-                node.Walkable = !boxes.Any(b => b.Intersects(cell));
+                Vector3 p = (Vector3)node.position;
+                node.Walkable = !boxes.Any(b => b.max.y >= p.y && b.min.y <= p.y + Owner.collisionHeight
+                    && new Vector2(Mathf.Max(0, Mathf.Max(b.min.x - p.x, p.x - b.max.x)), Mathf.Max(0, Mathf.Max(b.min.z - p.z, p.z - b.max.z))).magnitude < radius);
             }
         }
 
