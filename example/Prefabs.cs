@@ -218,7 +218,7 @@ public static class Prefabs
 
     private static GameObject BuildTank(string name, UnitType type, float armour, float striking)
     {
-        GameObject tank = BuildUnitBase(name, type, MobilityType.Mobile, armour, new Vector3(3, 2, 6), 20000);
+        GameObject tank = BuildUnitBase(name, type, MobilityType.Mobile, armour, new Vector3(3, 2.4f, 6), 20000);
         WheelCollider[] left = Wheels(tank, -1.4f, 6);
         WheelCollider[] right = Wheels(tank, 1.4f, 6);
         tank.AddComponent<Seeker>();
@@ -239,7 +239,7 @@ public static class Prefabs
         tank.AddComponent<UnitPathfinderUpdate>();
         CannonDirectAimController aim = tank.AddComponent<CannonDirectAimController>();
         aim._StrikingDistance = striking;
-        AddCannon(tank, 2, aim, 700, 3);
+        AddCannon(tank, 1.4f, aim, 700, 3);
         tank.AddComponent<TankIntelligence>();
         tank.AddComponent<UnitCollisionController>();
         AudioSource engineSource = tank.AddComponent<AudioSource>();
@@ -252,25 +252,26 @@ public static class Prefabs
 
     private static GameObject BuildAntiTank(string name)
     {
-        GameObject gun = BuildUnitBase(name, UnitType.AntiTank, MobilityType.Stationary, 80, new Vector3(2, 1.2f, 3), 1500);
+        GameObject gun = BuildUnitBase(name, UnitType.AntiTank, MobilityType.Stationary, 80, new Vector3(2, 1.8f, 3), 1500);
         CannonDirectAimController aim = gun.AddComponent<CannonDirectAimController>();
         aim._StrikingDistance = 60;
-        AddCannon(gun, 1.2f, aim, 800, 2.5f);
+        AddCannon(gun, 1, aim, 800, 2.5f);
         gun.AddComponent<AntiTankIntelligence>();
         return gun;
     }
 
     private static GameObject BuildArtillery(string name)
     {
-        GameObject gun = BuildUnitBase(name, UnitType.Artillery, MobilityType.Stationary, 80, new Vector3(2.5f, 1.5f, 4), 5000);
+        GameObject gun = BuildUnitBase(name, UnitType.Artillery, MobilityType.Stationary, 80, new Vector3(2.5f, 2, 4), 5000);
         CannonArtilleryAimController aim = gun.AddComponent<CannonArtilleryAimController>();
         aim._StrikingDistance = 150;
         aim._BlindSpotDistance = 10;
-        GameObject turret = AddCannon(gun, 1.5f, aim, 150, 5);
+        GameObject turret = AddCannon(gun, 1.2f, aim, 150, 5);
         GameObject barrel = Child(turret, "Barrel", Vector3.zero);
         barrel.AddComponent<Rigidbody>().mass = 50;
         HingeJoint hinge = barrel.AddComponent<HingeJoint>();
         hinge.axis = Vector3.right;
+        hinge.useLimits = true;
         hinge.connectedBody = turret.GetComponent<Rigidbody>();
         gun.GetComponent<CannonFireController>().Cannon = barrel;
         HingeJointCannonVerticalTurnController vertical = gun.AddComponent<HingeJointCannonVerticalTurnController>();

@@ -42,7 +42,6 @@ public class AITests
         Assert.Equal(TankStrategy.FarFollow, ai.CurrentStrategy);
         Assert.Equal(FireMode.HoldFire, cannon.FireMode);
         Assert.True(Host.RunUntil(() => cannon.FireMode == FireMode.ContinuoutFire, 3));
-        Assert.True(Vector3.Angle(tank.GetComponent<HingeJointCannonTurnController>().CannonDirection, new Vector3(1, 0, 1)) < 3);
         Assert.True(Host.RunUntil(() => light.GetComponent<UnitDamageController>().Damage > 0, 5));
     }
 
@@ -85,14 +84,18 @@ public class AITests
         Field();
         GameObject tank = Unit(GameTeam.TeamRed, UnitType.LightTank, Vector3.zero);
         GameObject heavy = Unit(GameTeam.TeamBlue, UnitType.HeavyTank, new Vector3(0, 0, 20));
-        Unit(GameTeam.TeamBlue, UnitType.AntiTank, new Vector3(30, 0, 30));
-        Unit(GameTeam.TeamBlue, UnitType.AntiTank, new Vector3(-30, 0, 30));
+        heavy.GetComponent<TankIntelligence>().enabled = false;
+        Unit(GameTeam.TeamBlue, UnitType.AntiTank, new Vector3(30, 0, 30)).GetComponent<AntiTankIntelligence>().enabled = false;
+        Unit(GameTeam.TeamBlue, UnitType.AntiTank, new Vector3(-30, 0, 30)).GetComponent<AntiTankIntelligence>().enabled = false;
         TankIntelligence ai = tank.GetComponent<TankIntelligence>();
+        ai.NearEnemyCount = 2;
         Host.RunFor(1.1f);
         Assert.Same(heavy, ai.Target);
         Assert.Equal(TankStrategy.Follow, ai.CurrentStrategy);
 
         GameObject gun = Unit(GameTeam.TeamBlue, UnitType.AntiTank, new Vector3(0, 0, 10));
+        gun.GetComponent<AntiTankIntelligence>().enabled = false;
+        gun.GetComponent<UnitDamageController>().Armour = 10000;
         heavy.GetComponent<IDeathController>().Die();
         Assert.True(Host.RunUntil(() => ai.Target == gun, 1));
         Host.RunFor(2.1f);

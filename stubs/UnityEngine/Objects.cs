@@ -80,7 +80,7 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
-            return Runtime.LiveObjects().SelectMany(g => g.m_Components).OfType<T>().ToArray();
+            return Runtime.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.m_Components).OfType<T>().ToArray();
         }
 
         internal Object CloneShallow() { return (Object)MemberwiseClone(); }

@@ -324,14 +324,13 @@ namespace UnityEngine
             get { return gameObject.GetComponentsInChildren<Collider>().Where(c => c.Live && c.attachedRigidbody == this); }
         }
 
-        private float Inertia
+        /// <summary>The moment of inertia about an axis, as for a solid box filling the body's bounds.</summary>
+        private float Inertia(Vector3 axis)
         {
-            get
-            {
-                Bounds b = Bounds;
-                float r = Mathf.Max(b.extents.x, Mathf.Max(b.extents.y, b.extents.z));
-                return Mathf.Max(mass * 0.4f * r * r, 1e-6f);
-            }
+            Vector3 e = Bounds.extents;
+            Vector3 a = axis.normalized;
+            float inertia = mass / 3 * (a.x * a.x * (e.y * e.y + e.z * e.z) + a.y * a.y * (e.x * e.x + e.z * e.z) + a.z * a.z * (e.x * e.x + e.y * e.y));
+            return Mathf.Max(inertia, 1e-6f);
         }
 
         internal Bounds Bounds
@@ -387,7 +386,7 @@ namespace UnityEngine
         {
             if (!isKinematic)
             {
-                angularVelocity += Change(torque, mode, Inertia);
+                angularVelocity += Change(torque, mode, Inertia(torque));
                 if (angularVelocity.magnitude > maxAngularVelocity)
                 {
                     angularVelocity = angularVelocity.normalized * maxAngularVelocity;
