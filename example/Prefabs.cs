@@ -162,9 +162,9 @@ public static class Prefabs
         unit.AddComponent<UnitDamageController>().Armour = armour;
         unit.AddComponent<UnitDeathController>();
         unit.AddComponent<UnitExplosiveController>().ExplosionPosition = new Vector3(0, size.y / 2, 0);
+        unit.AddComponent<ChangeColorOnDamage>().DamageMaterial = DamageMaterial;
         unit.AddComponent<ExplodeOnDeath>();
         unit.AddComponent<InstantiateOnExplosion>().ExplosionPrefab = Explosion;
-        unit.AddComponent<ChangeColorOnDamage>().DamageMaterial = DamageMaterial;
         unit.AddComponent<ChangeMaterialOnExplosion>().Material = WreckMaterial;
         AudioSource source = unit.AddComponent<AudioSource>();
         PlayOnBulletHit hit = unit.AddComponent<PlayOnBulletHit>();
@@ -245,7 +245,14 @@ public static class Prefabs
         AudioSource engineSource = tank.AddComponent<AudioSource>();
         EngineAudioController engineAudio = tank.AddComponent<EngineAudioController>();
         engineAudio._AudioSource = engineSource;
-        engineAudio.AudioClip = Blank;
+        engineAudio.AudioClip = Clip("Engine", 4);
+        engineAudio.OwnOnStart = true;
+        WreckAudioController wreckAudio = tank.AddComponent<WreckAudioController>();
+        wreckAudio._AudioSource = engineSource;
+        wreckAudio.AudioClip = Clip("Wreck", 4);
+        PlayOnImmobilized immobilizedAudio = tank.AddComponent<PlayOnImmobilized>();
+        immobilizedAudio.AudioSource = engineSource;
+        immobilizedAudio.AudioClip = Blank;
         tank.AddComponent<InstantiateOnImmobilize>().SmokePrefab = Smoke;
         return tank;
     }

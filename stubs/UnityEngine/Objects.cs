@@ -13,7 +13,7 @@ namespace UnityEngine
         [NonSerialized] internal bool m_DestroyPending;
         [NonSerialized] private string m_Name = "";
         private static int s_NextId;
-        [NonSerialized] private readonly int m_Id = ++s_NextId;
+        [NonSerialized] private int m_Id = ++s_NextId;
 
         public virtual string name { get { return m_Name; } set { m_Name = value; } }
 
@@ -83,7 +83,12 @@ namespace UnityEngine
             return Runtime.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.m_Components).OfType<T>().ToArray();
         }
 
-        internal Object CloneShallow() { return (Object)MemberwiseClone(); }
+        internal Object CloneShallow()
+        {
+            Object copy = (Object)MemberwiseClone();
+            copy.m_Id = ++s_NextId;
+            return copy;
+        }
     }
 
     public sealed class GameObject : Object

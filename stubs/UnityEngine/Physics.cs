@@ -255,14 +255,16 @@ namespace UnityEngine
         {
             hit = new WheelHit();
             Vector3 bottom = Bottom;
+            Vector3 centre = transform.TransformPoint(center);
             Rigidbody own = attachedRigidbody;
             foreach (Collider c in Physics.s_Colliders)
             {
                 if (c.Live && c.Solid && !c.isTrigger && (own == null || c.attachedRigidbody != own))
                 {
+                    // A collider whose top lies between the wheel's lowest reach and its centre.
                     Bounds b = c.bounds;
                     if (bottom.x >= b.min.x && bottom.x <= b.max.x && bottom.z >= b.min.z && bottom.z <= b.max.z
-                        && bottom.y <= b.max.y + 0.05f && bottom.y >= b.min.y - 0.05f)
+                        && b.max.y >= bottom.y - 0.05f && b.max.y <= centre.y)
                     {
                         hit.collider = c;
                         hit.point = new Vector3(bottom.x, b.max.y, bottom.z);
