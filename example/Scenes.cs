@@ -305,21 +305,27 @@ public static class Scenes
         Activate();
     }
 
-    /// <summary>A flat terrain 200 metres wide around the origin, with a row of trees on each side.</summary>
+    /// <summary>A flat terrain 200 metres wide around the origin, its ground at y = 0 halfway up its height, with a row of trees on each side.</summary>
     public static GameObject Field()
     {
         GameObject terrainObject = Root("Terrain");
         terrainObject.layer = LayerMask.NameToLayer("Environment");
-        terrainObject.transform.position = new Vector3(-100, 0, -100);
+        terrainObject.transform.position = new Vector3(-100, -10, -100);
         TerrainData data = new TerrainData();
         data.heightmapResolution = 65;
         data.size = new Vector3(200, 20, 200);
+        float[,] heights = new float[65, 65];
+        for (int i = 0; i < heights.Length; i++)
+        {
+            heights[i / 65, i % 65] = 0.5f;
+        }
+        data.SetHeights(0, 0, heights);
         data.treePrototypes = new[] { new TreePrototype { prefab = Prefabs.Tree } };
         List<TreeInstance> trees = new List<TreeInstance>();
         for (int i = 0; i < 12; i++)
         {
             float x = 0.4f + 0.2f * (i % 2);
-            trees.Add(new TreeInstance { position = new Vector3(x, 0, 0.2f + 0.05f * i), widthScale = 1, heightScale = 1, color = Color.white, prototypeIndex = 0 });
+            trees.Add(new TreeInstance { position = new Vector3(x, 0.5f, 0.2f + 0.05f * i), widthScale = 1, heightScale = 1, color = Color.white, prototypeIndex = 0 });
         }
         data.treeInstances = trees.ToArray();
         terrainObject.AddComponent<Terrain>().terrainData = data;
