@@ -251,8 +251,8 @@ public static class Prefabs
         wreckAudio._AudioSource = engineSource;
         wreckAudio.AudioClip = Clip("Wreck", 4);
         PlayOnImmobilized immobilizedAudio = tank.AddComponent<PlayOnImmobilized>();
-        immobilizedAudio.AudioSource = engineSource;
-        immobilizedAudio.AudioClip = Blank;
+        immobilizedAudio.AudioSource = tank.GetComponent<AudioSource>();
+        immobilizedAudio.AudioClip = Clip("Immobilized", 1);
         tank.AddComponent<InstantiateOnImmobilize>().SmokePrefab = Smoke;
         return tank;
     }

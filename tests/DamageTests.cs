@@ -48,7 +48,7 @@ public class DamageTests
         Assert.Equal(1, Count("Explosion(Clone)"));
         Assert.Same(Prefabs.WreckMaterial, tank.GetComponent<Renderer>().material);
         Assert.Same(Prefabs.WreckMaterial, tank.transform.Find("Turret").GetComponent<Renderer>().material);
-        Assert.Single(Host.OneShots(tank.GetComponents<AudioSource>()[0]), s => s.Key == Prefabs.Blank);
+        Assert.Equal(new[] { "Immobilized", "Blank" }, Host.OneShots(tank.GetComponents<AudioSource>()[0]).Select(s => s.Key.name));
 
         death.Die();
         tank.GetComponent<UnitExplosiveController>().Explode();
