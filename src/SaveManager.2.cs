@@ -20,7 +20,7 @@ public class SaveManager : MonoBehaviour
         {
             if (_Instance == null)
             {
-                _Instance = GameObject.Find("SaveGameManager");
+                _Instance = GameObject.Find("SaveManager");
                 if (_Instance == null)
                 {
                     _Instance = CreateSaveManager();

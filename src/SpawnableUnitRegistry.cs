@@ -8,6 +8,7 @@ public class SpawnableUnitRegistry : MonoBehaviour
     static GameObject CreateSpawnUnitRegistry()
     {
         GameObject gameObject = new GameObject();
+        gameObject.name = "SpawnableUnitRegistry";
         gameObject.AddComponent<SpawnableUnitRegistry>();
         return gameObject;
     }

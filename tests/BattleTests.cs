@@ -35,12 +35,6 @@ public class BattleTests
         }
     }
 
-    private static void WaitFor(string scene)
-    {
-        Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == scene, 10), "never reached " + scene);
-        Host.Frames(2);
-    }
-
     [Fact]
     public void ABattleSpawnsBothMapsAndEndsWithTheWinnersBannerAndStats()
     {
@@ -75,7 +69,7 @@ public class BattleTests
         Assert.Equal(200, stats.TeamStats[GameTeam.TeamRed].TotalArmour);
         Assert.Equal(100, stats.TeamStats[GameTeam.TeamBlue].TotalDamage);
 
-        WaitFor("GamePlayStats");
+        World.WaitFor("GamePlayStats");
         Assert.Same(stats, GameManager.Instance.LastGamePlayStats);
         Assert.Equal("Light tanks:\nMedium tanks:\nLand mines:\n\n", World.Find<Text>("StatsHeader").text);
         Assert.Equal("- \n1 okay / 0 imm / 0 killed \n0 exploded / 1 not exploded\n\n", World.Find<Text>("StatsRed").text);
@@ -84,7 +78,7 @@ public class BattleTests
         Assert.Equal("Germans: 0", World.Find<Text>("SummaryBlue").text);
         Assert.Equal("Tie: 0", World.Find<Text>("SummaryTie").text);
         Program.Press("Close");
-        WaitFor("Sandbox");
+        World.WaitFor("Sandbox");
     }
 
     [Fact]
@@ -132,7 +126,7 @@ public class BattleTests
         Assert.Equal(0, red.UnitsOkay[UnitType.MediumTank]);
         Assert.Equal(0, red.UnitsImmobilized[UnitType.AntiTank]);
         Assert.Equal(1, red.UnitsOkay[UnitType.AntiTank]);
-        WaitFor("GamePlayStats");
+        World.WaitFor("GamePlayStats");
         Assert.Equal("- \n0 okay / 1 imm / 0 killed \n1 okay / 0 killed \n\n", World.Find<Text>("StatsRed").text);
 
         GameManager.Instance.CurrentGamePlayStats.Add(CampaignTests.Stats(null));
@@ -182,13 +176,13 @@ public class BattleTests
         Host.Frames(3);
         Assert.Equal("MainGame", SceneManager.GetActiveScene().name);
         KillAll(GameTeam.TeamRed);
-        WaitFor("GamePlayStats");
+        World.WaitFor("GamePlayStats");
         Assert.Equal(2, GameManager.Instance.CurrentGamePlayStats.Count);
         Assert.StartsWith("GAME 1:\n", World.Find<Text>("StatsHeader").text);
         Assert.Equal("Soviets: 1", World.Find<Text>("SummaryRed").text);
         Assert.Equal("Germans: 1", World.Find<Text>("SummaryBlue").text);
         Program.Press("Close");
-        WaitFor("Sandbox");
+        World.WaitFor("Sandbox");
         Assert.Equal(1, GameManager.Instance.SandboxPlayCount);
     }
 
@@ -215,7 +209,7 @@ public class BattleTests
         Assert.Equal(10, Time.timeScale);
 
         GameManager.Instance.GoToSandbox();
-        WaitFor("Sandbox");
+        World.WaitFor("Sandbox");
         Assert.Equal(1, Time.timeScale);
         Assert.Equal(0.02f, Time.fixedDeltaTime);
     }

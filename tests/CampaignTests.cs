@@ -33,19 +33,13 @@ public class CampaignTests
         return stats;
     }
 
-    private static void WaitFor(string scene)
-    {
-        Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == scene, 10), "never reached " + scene);
-        Host.Frame();
-    }
-
     private static GameManager InCampaignEditor(int level, int maxLevel)
     {
         World.StartIn("Sandbox");
         GameManager manager = GameManager.Instance;
         manager.CampaignState.MaxLevel = maxLevel;
         manager.GoToCampaignLevel(level);
-        WaitFor("CampaignEditor");
+        World.WaitFor("CampaignEditor");
         return manager;
     }
 
@@ -60,7 +54,7 @@ public class CampaignTests
         Assert.Equal(0, manager.RedCampaignMapEditor.MoneyLimit);
 
         manager.GoToCampaignLevel(5);
-        WaitFor("CampaignEditor");
+        World.WaitFor("CampaignEditor");
         Assert.Equal(13, manager.RedCampaignMapEditor.UnitCount);
         Assert.Contains(manager.RedCampaignMapEditor.Units, u => u.Brush.UnitIdent.UnitType == UnitType.LandMine);
         Assert.Equal(0, manager.BlueCampaignMapEditor.UnitCount);
@@ -72,14 +66,14 @@ public class CampaignTests
     {
         World.StartIn("Sandbox");
         GameManager.Instance.GoToCampaignMenu();
-        WaitFor("CampaignMenu");
+        World.WaitFor("CampaignMenu");
         Assert.True(World.Find<Button>("Level1").interactable);
         Assert.False(World.Find<Button>("Level2").interactable);
         Assert.Equal(Color.yellow, World.Find<RawImage>("Level1").color);
         Assert.Equal(Color.gray, GameObject.Find("Level2").transform.Find("Label").GetComponent<Text>().color);
 
         Program.Press("Level1");
-        WaitFor("CampaignEditor");
+        World.WaitFor("CampaignEditor");
         Assert.Equal("German campaign: Level 1", World.Find<Text>("CampaignInfo").text);
         Assert.Equal("NO UNIT LIMIT\nMONEY LEFT: 1300", World.Find<Text>("BlueInfo").text);
         Program.ChooseBrush("BlueHeavyTankBrush");
@@ -88,7 +82,7 @@ public class CampaignTests
         Assert.Equal("ADDED UNITS: 1\nMONEY LEFT: 900", World.Find<Text>("BlueInfo").text);
 
         Program.Press("Play");
-        WaitFor("MainGame2");
+        World.WaitFor("MainGame2");
         Host.Frame();
         TrumpManager trump = TrumpManager.Instance;
         GameObject[] red = TargetManager.Instance.ValidTargets.Where(g => g.GetComponent<ITeamAssignment>().Team == GameTeam.TeamRed).ToArray();
@@ -100,7 +94,7 @@ public class CampaignTests
         Assert.True(Host.RunUntil(() => trump.AlreadyProclaimed, 5));
         Assert.Equal("Victory!", World.Find<Text>("BannerText").text);
         Assert.Equal("Fanfare", AudioManager.Instance.EffectsAudioSource.clip.name);
-        WaitFor("GamePlayStats");
+        World.WaitFor("GamePlayStats");
         Assert.Equal(2, GameManager.Instance.CampaignState.MaxLevel);
 
         string dataPath = Application.dataPath;
@@ -149,10 +143,10 @@ public class CampaignTests
         PlayLevel(level, maxLevel, loser);
         Assert.Equal(banner, World.Find<Text>("BannerText").text);
         Assert.Equal(loser == GameTeam.TeamRed, AudioManager.Instance.EffectsAudioSource.clip != null);
-        WaitFor("GamePlayStats");
+        World.WaitFor("GamePlayStats");
         Assert.Equal(newMaxLevel, GameManager.Instance.CampaignState.MaxLevel);
         Program.Press("Close");
-        WaitFor(afterStats);
+        World.WaitFor(afterStats);
     }
 
     [Fact]
@@ -161,10 +155,10 @@ public class CampaignTests
         PlayLevel(1, 1, GameTeam.TeamRed, GameTeam.TeamBlue);
         Assert.Equal("Stalemate :(", World.Find<Text>("BannerText").text);
         Assert.Null(AudioManager.Instance.EffectsAudioSource.clip);
-        WaitFor("GamePlayStats");
+        World.WaitFor("GamePlayStats");
         Assert.Equal(1, GameManager.Instance.CampaignState.MaxLevel);
         Program.Press("Close");
-        WaitFor("CampaignEditor");
+        World.WaitFor("CampaignEditor");
     }
 
     [Fact]

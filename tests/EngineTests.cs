@@ -38,6 +38,19 @@ public class EngineTests
     }
 
     [Fact]
+    public void ManagersAreFoundByTheNamesTheyAreMadeWith()
+    {
+        World.Setup();
+        GameObject placed = new GameObject("SaveManager");
+        placed.AddComponent<SaveManager>();
+        Assert.Same(placed, SaveManager.InstanceObject);
+        foreach (GameObject manager in new[] { SpawnableUnitRegistry.InstanceObject, GameSpeedManager.InstanceObject, TrumpManager.InstanceObject })
+        {
+            Assert.Same(manager, GameObject.Find(manager.name));
+        }
+    }
+
+    [Fact]
     public void WithoutGoToSandboxTheMainMenuComesAfterTheSplashWait()
     {
         World.Setup(false);

@@ -37,6 +37,13 @@ public static class World
         Host.Frames(2);
     }
 
+    /// <summary>Runs until the scene named is loaded, and two frames more.</summary>
+    public static void WaitFor(string scene)
+    {
+        Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == scene, 10), "never reached " + scene);
+        Host.Frames(2);
+    }
+
     public static T Find<T>(string name)
     {
         GameObject go = GameObject.Find(name);
