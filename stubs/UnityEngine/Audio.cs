@@ -29,9 +29,6 @@ namespace UnityEngine
         public float volume = 1;
         public float pitch = 1;
         public bool loop;
-        public bool mute;
-        public bool playOnAwake = true;
-        public float spatialBlend;
         [System.NonSerialized] private float m_StartedAt = -1;
         [System.NonSerialized] private float m_StartTime;
 

@@ -122,7 +122,6 @@ namespace UnityEngine
         public static int frameCount { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
-        public static float unscaledTime { get { return realtimeSinceStartup; } }
 
         static Time() { Reset(); }
 
@@ -214,12 +213,6 @@ namespace UnityEngine
             return -1;
         }
 
-        public static string LayerToName(int layer)
-        {
-            string result;
-            return s_Names.TryGetValue(layer, out result) ? result : "";
-        }
-
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;
@@ -264,10 +257,6 @@ namespace UnityEngine
     {
         public static Color color { get; set; }
         public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 }
 
@@ -280,7 +269,6 @@ namespace UnityEngine.SceneManagement
         private readonly string m_Name;
         internal Scene(string name) { m_Name = name; }
         public string name { get { return m_Name ?? ""; } }
-        public bool IsValid() { return m_Name != null; }
     }
 
     public enum LoadSceneMode
@@ -316,7 +304,5 @@ namespace UnityEngine.SceneManagement
             Runtime.s_SceneLoads.Enqueue(sceneName);
             return new AsyncOperation();
         }
-
-        public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName); }
     }
 }

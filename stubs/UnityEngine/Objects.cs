@@ -17,8 +17,6 @@ namespace UnityEngine
 
         public virtual string name { get { return m_Name; } set { m_Name = value; } }
 
-        public int GetInstanceID() { return m_Id; }
-
         private static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_Destroyed; }
 
         public static bool operator ==(Object a, Object b)
@@ -40,7 +38,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) { Runtime.Destroy(obj, 0); }
         public static void Destroy(Object obj, float t) { Runtime.Destroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { Runtime.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -240,11 +237,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return Runtime.LiveObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-        }
-
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return Runtime.LiveObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
@@ -296,8 +288,6 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Runtime.StartCoroutine(this, routine); }
         public void StopCoroutine(Coroutine routine) { Runtime.StopCoroutine(routine); }
-        public void StopAllCoroutines() { Runtime.StopCoroutines(this); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object
@@ -362,7 +352,6 @@ namespace UnityEngine
         public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
         public int childCount { get { return m_Children.Count; } }
         public Transform GetChild(int index) { return m_Children[index]; }
-        public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
 
         public Transform Find(string n)
         {
@@ -384,7 +373,6 @@ namespace UnityEngine
         }
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
         public Vector3 lossyScale
         {
@@ -412,7 +400,6 @@ namespace UnityEngine
 
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 TransformVector(Vector3 v) { return rotation * Vector3.Scale(lossyScale, v); }
 
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
 
@@ -453,9 +440,6 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ExecuteInEditMode : Attribute { }

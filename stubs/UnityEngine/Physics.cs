@@ -115,12 +115,6 @@ namespace UnityEngine
         }
     }
 
-    public class MeshCollider : BoxCollider
-    {
-        public Mesh sharedMesh;
-        public bool convex;
-    }
-
     public class TerrainCollider : Collider
     {
         public TerrainData terrainData;
@@ -156,14 +150,12 @@ namespace UnityEngine
     {
         public float targetVelocity;
         public float force;
-        public bool freeSpin;
     }
 
     public struct JointLimits
     {
         public float min;
         public float max;
-        public float bounciness;
     }
 
     public class Joint : Component
@@ -423,8 +415,6 @@ namespace UnityEngine
             return velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass);
         }
 
-        public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-        public void WakeUp() { }
     }
 
     public struct ContactPoint
@@ -458,7 +448,6 @@ namespace UnityEngine
     public static class Physics
     {
         public const int AllLayers = -1;
-        public const int DefaultRaycastLayers = -5;
         internal static readonly List<Collider> s_Colliders = new List<Collider>();
         internal static readonly List<Rigidbody> s_Bodies = new List<Rigidbody>();
         internal static readonly List<HingeJoint> s_Hinges = new List<HingeJoint>();
@@ -863,8 +852,6 @@ namespace UnityEngine
             get { return s_Terrains.FirstOrDefault(t => t != null && t.isActiveAndEnabled); }
         }
 
-        public Vector3 GetPosition() { return transform.position; }
-
         /// <summary>Height of the terrain under a world point, relative to the terrain's position.</summary>
         public float SampleHeight(Vector3 worldPosition)
         {
@@ -884,14 +871,12 @@ namespace UnityEngine
         public float heightScale;
         public float rotation;
         public Color32 color;
-        public Color32 lightmapColor;
         public int prototypeIndex;
     }
 
     public class TreePrototype
     {
         public GameObject prefab;
-        public float bendFactor;
     }
 
     /// <summary>A square height map (values 0..1 of size.y, indexed [z, x]) and the terrain's trees.</summary>

@@ -35,13 +35,7 @@ namespace UnityEngine
         }
     }
 
-    public class Texture : Object
-    {
-        public int width;
-        public int height;
-    }
-
-    public class Texture2D : Texture { }
+    public class Texture : Object { }
 
     public class MovieTexture : Texture
     {
@@ -72,7 +66,6 @@ namespace UnityEngine
         }
 
         public int GetBlendShapeIndex(string blendShapeName) { return m_BlendShapes.FindIndex(s => s.Key == blendShapeName); }
-        public string GetBlendShapeName(int shapeIndex) { return m_BlendShapes[shapeIndex].Key; }
         internal Vector3[] GetDeltas(int shapeIndex) { return m_BlendShapes[shapeIndex].Value; }
 
         internal Mesh Copy()
@@ -91,9 +84,6 @@ namespace UnityEngine
             triangles = new int[0];
             m_BlendShapes.Clear();
         }
-
-        public void RecalculateNormals() { }
-        public void RecalculateBounds() { }
     }
 
     public class MeshFilter : Component
@@ -125,8 +115,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
 
-        public void SetColor(string propertyName, Color value) { m_Values[propertyName] = value; }
-        public Color GetColor(string propertyName) { object v; return m_Values.TryGetValue(propertyName, out v) ? (Color)v : Color.clear; }
         public void SetFloat(string propertyName, float value) { m_Values[propertyName] = value; }
         public float GetFloat(string propertyName) { object v; return m_Values.TryGetValue(propertyName, out v) ? (float)v : 0; }
         public void Clear() { m_Values.Clear(); }
@@ -245,8 +233,6 @@ namespace UnityEngine
             get { return m_Aspect ?? (pixelHeight > 0 ? pixelWidth / pixelHeight : 1); }
             set { m_Aspect = value; }
         }
-
-        public void ResetAspect() { m_Aspect = null; }
 
         /// <summary>A pinhole projection to pixels, counted from the bottom left of the screen.</summary>
         public Vector3 WorldToScreenPoint(Vector3 position)

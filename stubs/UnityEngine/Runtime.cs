@@ -27,8 +27,6 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_Owner;
@@ -43,7 +41,6 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress { get { return isDone ? 1 : 0; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     internal static class Runtime
@@ -697,10 +694,6 @@ namespace UnityEngine
             {
                 return phase == "end";
             }
-            if (wait is WaitForFixedUpdate)
-            {
-                return phase == "fixed";
-            }
             if (phase != "update" || co.m_Frame >= Time.frameCount)
             {
                 return false;
@@ -778,7 +771,6 @@ namespace UnityEngine
                     Time.fixedTime += Time.fixedDeltaTime;
                     RunPhase("FixedUpdate");
                     Physics.Step(Time.fixedDeltaTime);
-                    RunCoroutines("fixed");
                 }
             }
             finally
