@@ -12,15 +12,20 @@ using UnityEngine.UI;
 /// </summary>
 public static class Program
 {
-    /// <summary>A left click at a cell of a painter's 500-pixel map.</summary>
+    /// <summary>A pointer at the middle of a cell of a painter's 500-pixel map.</summary>
+    public static PointerEventData Pointer(string painter, int x, int z, PointerEventData.InputButton button)
+    {
+        Vector3 corner = GameObject.Find(painter).transform.position;
+        PointerEventData pointer = new PointerEventData();
+        pointer.position = new Vector2(corner.x + (x + 0.5f) * 10, corner.y + (z + 0.5f) * 10);
+        pointer.button = button;
+        return pointer;
+    }
+
+    /// <summary>A click at a cell of a painter's map.</summary>
     public static void ClickCell(string painter, int x, int z, PointerEventData.InputButton button)
     {
-        GameObject map = GameObject.Find(painter);
-        Vector3 corner = map.transform.position;
-        PointerEventData click = new PointerEventData();
-        click.position = new Vector2(corner.x + (x + 0.5f) * 10, corner.y + (z + 0.5f) * 10);
-        click.button = button;
-        map.GetComponent<SpawnMapPainter>().Click(click);
+        GameObject.Find(painter).GetComponent<SpawnMapPainter>().Click(Pointer(painter, x, z, button));
     }
 
     public static void ChooseBrush(string brush)

@@ -9,12 +9,6 @@ using Xunit;
 /// <summary>J2 and J3: editing the sandbox maps with brushes and painters, and saving and loading them.</summary>
 public class SandboxTests
 {
-    private static PointerEventData Pointer(string painter, int x, int z, PointerEventData.InputButton button)
-    {
-        Vector3 corner = GameObject.Find(painter).transform.position;
-        return new PointerEventData { position = new Vector2(corner.x + x * 10 + 5, corner.y + z * 10 + 5), button = button };
-    }
-
     [Fact]
     public void BrushButtonsPickThePaintersBrushAndPaintingAndErasingChangeTheMap()
     {
@@ -34,24 +28,24 @@ public class SandboxTests
         Assert.True(light.GetComponent<Animator>().GetBool("Selected"));
         Assert.False(medium.GetComponent<Animator>().GetBool("Selected"));
 
-        painter.Drag(Pointer("RedMap", 0, 0, PointerEventData.InputButton.Left));
-        painter.Drag(Pointer("RedMap", 1, 1, PointerEventData.InputButton.Left));
-        painter.Drag(Pointer("RedMap", 2, 0, PointerEventData.InputButton.Left));
-        painter.EndDrag(Pointer("RedMap", 2, 0, PointerEventData.InputButton.Left));
+        painter.Drag(Program.Pointer("RedMap", 0, 0, PointerEventData.InputButton.Left));
+        painter.Drag(Program.Pointer("RedMap", 1, 1, PointerEventData.InputButton.Left));
+        painter.Drag(Program.Pointer("RedMap", 2, 0, PointerEventData.InputButton.Left));
+        painter.EndDrag(Program.Pointer("RedMap", 2, 0, PointerEventData.InputButton.Left));
         Host.Frame();
         SpawnMapEditor editor = GameManager.Instance.RedSandboxMapEditor;
         Assert.Equal(2, editor.UnitCount);
         Assert.Equal(2, painter.transform.childCount);
         Assert.Equal("UNITS ADDED: 2\nMONEY SPENT: 200", World.Find<Text>("RedInfo").text);
 
-        painter.Drag(Pointer("RedMap", 3, 1, PointerEventData.InputButton.Right));
-        painter.Drag(Pointer("RedMap", 0, 0, PointerEventData.InputButton.Middle));
+        painter.Drag(Program.Pointer("RedMap", 3, 1, PointerEventData.InputButton.Right));
+        painter.Drag(Program.Pointer("RedMap", 0, 0, PointerEventData.InputButton.Middle));
         Host.Frame();
         Assert.Equal(0, editor.UnitCount);
         Assert.Equal(0, painter.transform.childCount);
 
         light.Unselect();
-        painter.Click(Pointer("RedMap", 5, 5, PointerEventData.InputButton.Left));
+        painter.Click(Program.Pointer("RedMap", 5, 5, PointerEventData.InputButton.Left));
         Assert.Equal(0, editor.UnitCount);
         Assert.Null(painter.CurrentBrush);
     }

@@ -22,7 +22,7 @@ public class AstarPath : MonoBehaviour
     private GridGraph Graph;
     private readonly List<KeyValuePair<Path, OnPathDelegate>> Pending = new List<KeyValuePair<Path, OnPathDelegate>>();
 
-    public NavGraph graph
+    private GridGraph Grid
     {
         get
         {
@@ -83,7 +83,7 @@ public class AstarPath : MonoBehaviour
 
     public void UpdateGraphs(GraphUpdateObject ob)
     {
-        IUpdatableGraph updatable = (IUpdatableGraph)graph;
+        IUpdatableGraph updatable = Grid;
         updatable.UpdateAreaInit(ob);
         updatable.UpdateArea(ob);
     }
@@ -92,7 +92,7 @@ public class AstarPath : MonoBehaviour
     {
         ABPath ab = p as ABPath;
         p.PipelineState = PathState.Processing;
-        GridGraph g = (GridGraph)graph;
+        GridGraph g = Grid;
         GraphNode start = g.GetNearest(ab.startPoint);
         GraphNode end = g.GetNearest(ab.endPoint);
         if (start == null || end == null)

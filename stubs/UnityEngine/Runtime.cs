@@ -359,17 +359,11 @@ namespace UnityEngine
 
         private static void ProcessDestroys()
         {
-            while (s_PendingDestroy.Count > 0)
-            {
-                Object obj = s_PendingDestroy[0];
-                s_PendingDestroy.RemoveAt(0);
-                DestroyNow(obj);
-            }
             List<KeyValuePair<Object, float>> due = s_TimedDestroy.Where(p => p.Value <= Time.time).ToList();
             foreach (KeyValuePair<Object, float> entry in due)
             {
                 s_TimedDestroy.Remove(entry);
-                DestroyNow(entry.Key);
+                s_PendingDestroy.Add(entry.Key);
             }
             while (s_PendingDestroy.Count > 0)
             {
