@@ -125,11 +125,7 @@ public class DrivingTests
     public void AFarTargetIsReachedInLegsAndABrokenPathIsAskedForAgain()
     {
         GameObject tank = Tank(Vector3.zero);
-        AstarPath astar = new GameObject("AstarPath").AddComponent<AstarPath>();
-        astar.width = 100;
-        astar.depth = 200;
-        astar.nodeSize = 2;
-        astar.obstacleMask = LayerMask.GetMask("Environment");
+        World.Grid(Vector3.zero, 100, 200, 2, "Environment");
         UnitSteeringController steering = tank.GetComponent<UnitSteeringController>();
         steering.SetTargetPosition(new Vector3(0, 0, 150));
         Assert.True(Host.RunUntil(() => steering.Path != null, 1));
@@ -169,10 +165,7 @@ public class DrivingTests
     public void SlowUnitsMarkTheirGroundUnwalkableAndFreeItWhenTheyMoveOn()
     {
         GameObject tank = Tank(Vector3.zero);
-        AstarPath astar = new GameObject("AstarPath").AddComponent<AstarPath>();
-        astar.width = 20;
-        astar.depth = 20;
-        astar.obstacleMask = LayerMask.GetMask("Unit");
+        World.Grid(Vector3.zero, 20, 20, 1, "Unit");
         tank.GetComponent<Rigidbody>().isKinematic = true;
         UnitPathfinderUpdate marks = tank.GetComponent<UnitPathfinderUpdate>();
         Seeker seeker = tank.GetComponent<Seeker>();
@@ -199,10 +192,7 @@ public class DrivingTests
     public void AnEnvironmentObjectSetsTheWalkabilityOfItsAreaAfterItsDelay()
     {
         World.Setup();
-        AstarPath astar = new GameObject("AstarPath").AddComponent<AstarPath>();
-        astar.width = 20;
-        astar.depth = 20;
-        astar.obstacleMask = LayerMask.GetMask("Environment");
+        World.Grid(Vector3.zero, 20, 20, 1, "Environment");
         GameObject rock = new GameObject("Rock");
         rock.layer = LayerMask.NameToLayer("Environment");
         rock.AddComponent<BoxCollider>().size = new Vector3(12, 2, 2);

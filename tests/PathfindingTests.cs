@@ -9,12 +9,7 @@ public class PathfindingTests
     private static UnitSteeringController TankBehindWall()
     {
         World.Setup();
-        AstarPath astar = new GameObject("AstarPath").AddComponent<AstarPath>();
-        astar.center = new Vector3(0, 0, 15);
-        astar.width = 60;
-        astar.depth = 60;
-        astar.nodeSize = 1;
-        astar.obstacleMask = LayerMask.GetMask("Environment");
+        World.Grid(new Vector3(0, 0, 15), 60, 60, 1, "Environment");
         GameObject wall = new GameObject("Wall");
         wall.layer = LayerMask.NameToLayer("Environment");
         wall.transform.position = new Vector3(0, 1.5f, 10);

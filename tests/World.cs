@@ -37,6 +37,18 @@ public static class World
         Host.Frames(2);
     }
 
+    /// <summary>An AstarPath grid whose obstacles are the colliders on the layer named.</summary>
+    public static AstarPath Grid(Vector3 center, int width, int depth, float nodeSize, string obstacleLayer)
+    {
+        AstarPath astar = new GameObject("AstarPath").AddComponent<AstarPath>();
+        astar.center = center;
+        astar.width = width;
+        astar.depth = depth;
+        astar.nodeSize = nodeSize;
+        astar.obstacleMask = LayerMask.GetMask(obstacleLayer);
+        return astar;
+    }
+
     /// <summary>Runs until the scene named is loaded, and two frames more.</summary>
     public static void WaitFor(string scene)
     {
