@@ -21,7 +21,7 @@ public class CameraRectFitter : MonoBehaviour {
         // 400-pixel width on an 800-pixel screen gives 0.5.
         Rect newRect = new Rect(
             rect.x / Screen.width,
-            rect.y / Screen.height,
+            (Screen.height - rect.y - rect.height) / Screen.height,
             rect.width / Screen.width,
             rect.height / Screen.height);
 

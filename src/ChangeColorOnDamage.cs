@@ -77,7 +77,7 @@ public class ChangeColorOnDamage : MonoBehaviour, IDamageListener, IDeathListene
 		for(int i = 0; i < BlinkCount; i++) {
 			ChangeMaterial(DamageMaterial);
 			yield return new WaitForSeconds(BlinkTime);
-			RestoreMaterial();
+			ChangeMaterial(null);
 			// Skips the trailing wait so the coroutine ends right after the last restore.
 			if(i+1 < BlinkCount)
 				yield return new WaitForSeconds(BlinkTime);

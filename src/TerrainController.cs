@@ -102,23 +102,23 @@ public class TerrainController : MonoBehaviour {
     public Vector3 TerrainToHeightPosition(Vector3 position) {
         var td = Terrain.terrainData;
         // Only x and z are scaled to heightmap samples; y stays unchanged.
-        return new Vector3(position.x * td.heightmapWidth, position.y, position.z * td.heightmapHeight);
+        return new Vector3(position.x * (td.heightmapWidth - 1), position.y, position.z * (td.heightmapHeight - 1));
     }
 
     public Vector3 WorldToHeightPosition(Vector3 position) {
         var td = Terrain.terrainData;
         position = WorldToTerrainPosition(position);
         // y is left in normalised terrain units, not sample units.
-        return new Vector3(position.x * td.heightmapWidth, position.y, position.z * td.heightmapHeight);
+        return new Vector3(position.x * (td.heightmapWidth - 1), position.y, position.z * (td.heightmapHeight - 1));
     }
 
     public Vector3 HeightToTerrainPosition(Vector3 position) {
         var td = Terrain.terrainData;
-        return new Vector3(position.x / td.heightmapWidth, position.y, position.z / td.heightmapHeight);
+        return new Vector3(position.x / (td.heightmapWidth - 1), position.y, position.z / (td.heightmapHeight - 1));
     }
     public Vector3 HeightToWorldPosition(Vector3 position) {
         var td = Terrain.terrainData;
-        var xy = new Vector3(position.x / td.heightmapWidth, position.y, position.z / td.heightmapHeight);
+        var xy = new Vector3(position.x / (td.heightmapWidth - 1), position.y, position.z / (td.heightmapHeight - 1));
         return TerrainToWorldPosition(xy);
     }
 

@@ -1,9 +1,12 @@
 using UnityEngine;
+using System;
 
 /// <summary>
 /// Bends the tree toward the ground as it tips, flattening vertices onto a plane.
 /// </summary>
-public class TreeTimberMeshDeformation : MonoBehaviour {
+public class TreeTimberMeshDeformation : MonoBehaviour, IMeshDeformation {
+
+	public string _DeformationName = Guid.NewGuid().ToString();
 
 	public float MinDeformationScale = 0.2f;
 	public float MaxDeformationScale = 0.8f;
@@ -24,7 +27,13 @@ public class TreeTimberMeshDeformation : MonoBehaviour {
 	protected float LastDistortionScale;
 	protected float LastDistortionAmount;
 
-	private float DeformationAmount {
+	public string DeformationName {
+		get {
+			return _DeformationName;
+		}
+	}
+
+	public float DeformationAmount {
 		get {
 			// Tilt of 0..90 degrees maps to 0..1, squared; e.g. 45 degrees gives 0.25.
 			var dif = Vector3.Angle(Vector3.up, gameObject.transform.up) / 90.0f;

@@ -54,6 +54,7 @@ public class DamageTests
         tank.GetComponent<UnitExplosiveController>().Explode();
         Assert.Equal(1, Count("Explosion(Clone)"));
         Host.RunFor(0.6f);
+        Assert.Same(Prefabs.WreckMaterial, tank.transform.Find("Turret").GetComponent<Renderer>().material);
         Assert.Equal(0, Count("Smoke(Clone)"));
         Host.RunFor(2);
         Assert.Equal(0, Count("Explosion(Clone)"));

@@ -28,17 +28,16 @@ public class TerrainTests
         LowerTerrainOnExplosion lower = shell.AddComponent<LowerTerrainOnExplosion>();
         lower.Radius = 10;
         lower.Amount = 2;
-        shell.GetComponent<UnitExplosiveController>().Explode(new Vector3(-100 + 32 * 200 / 65f, 0, -100 + 32 * 200 / 65f));
+        shell.GetComponent<UnitExplosiveController>().Explode(new Vector3(40.625f, 0, 0));
 
         TerrainData data = terrain.GetComponent<Terrain>().terrainData;
-        Assert.Equal(8, data.GetHeight(32, 32), 2);
-        Assert.Equal(10 - 2 * Mathf.Cos(200 / 65f / 10 * Mathf.PI / 2), data.GetHeight(33, 32), 2);
-        Assert.Equal(10, data.GetHeight(36, 32), 2);
-        Assert.True(Ground(Vector3.zero) < -1);
+        Assert.Equal(8, data.GetHeight(45, 32), 2);
+        Assert.Equal(10 - 2 * Mathf.Cos(200 / 64f / 10 * Mathf.PI / 2), data.GetHeight(46, 32), 2);
+        Assert.Equal(0, Ground(new Vector3(52, 0, 0)), 3);
 
         Object.Destroy(terrain.GetComponent<TerrainController>());
         Host.Frame();
-        Assert.Equal(0, Ground(Vector3.zero), 3);
+        Assert.Equal(0, Ground(new Vector3(40.625f, 0, 0)), 3);
     }
 
     [Fact]
@@ -196,10 +195,15 @@ public class TerrainTests
         Assert.Equal(-0.66f, burnt.ComputeDeformation(0, new Vector3(1, 0, 0)).x, 3);
         Assert.Equal(new Vector3(-4, 0, 0), burnt.ComputeDeformation(0, new Vector3(5, 3, 0)));
 
-        TreeTimberMeshDeformation timber = go.AddComponent<TreeTimberMeshDeformation>();
+        GameObject tree = Object.Instantiate(Prefabs.Tree, Vector3.zero, Quaternion.identity);
+        tree.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { p, Vector3.up } };
+        TreeTimberMeshDeformation timber = tree.AddComponent<TreeTimberMeshDeformation>();
+        tree.AddComponent<MeshDeformer>();
         Assert.False(timber.ComputeDeformationsRequired);
-        go.transform.rotation = Quaternion.Euler(0, 0, 90);
+        tree.transform.rotation = Quaternion.Euler(0, 0, 45);
         Assert.True(timber.ComputeDeformationsRequired);
+        Host.Frame();
+        Assert.Equal(25, tree.GetComponent<SkinnedMeshRenderer>().GetBlendShapeWeight(0));
         timber.ComputeDeformations(new[] { p }, deltas);
         Assert.False(timber.ComputeDeformationsRequired);
         Assert.Equal(timber.ComputeDeformation(0, p), deltas[0]);

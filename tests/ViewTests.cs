@@ -80,7 +80,7 @@ public class ViewTests
         cameraObject.AddComponent<CameraAspectRatio>().AspectRatio = 2;
         Host.Frame();
         Camera camera = cameraObject.GetComponent<Camera>();
-        Assert.Equal(new Rect(0.5f, 0.5f, 0.5f, 0.5f).ToString(), camera.rect.ToString());
+        Assert.Equal(new Rect(0.5f, 0, 0.5f, 0.5f).ToString(), camera.rect.ToString());
         Assert.Equal(2, camera.aspect);
         Assert.True(camera.enabled);
         panel.SetActive(false);
