@@ -208,7 +208,7 @@ public static class Prefabs
         WheelCollider[] wheels = new WheelCollider[3];
         for (int i = 0; i < wheels.Length; i++)
         {
-            GameObject wheel = Child(unit, "Wheel", new Vector3(side, 0.5f, (i - 1) * length / 3));
+            GameObject wheel = Child(unit, "Wheel", new Vector3(side, 0.5f, (1 - i) * length / 3));
             wheels[i] = wheel.AddComponent<WheelCollider>();
             wheels[i].radius = 0.5f;
             wheels[i].suspensionDistance = 0.1f;
@@ -309,7 +309,6 @@ public static class Prefabs
         damage.DamageAmount = 300;
         damage.SkipUnitTypes = new[] { UnitType.LandMine };
         mine.AddComponent<InstantiateOnExplosion>().ExplosionPrefab = Explosion;
-        mine.AddComponent<DestroyOnExplosion>().Delay = 0.5f;
         return mine;
     }
 

@@ -56,6 +56,7 @@ public class BattleTests
         Assert.DoesNotContain(GameObject.FindGameObjectsWithTag("Tree"), t => Vector3.Distance(t.transform.position, tank.transform.position) < 5);
         Assert.Contains(GameObject.FindGameObjectsWithTag("Tree"), t => Vector3.Distance(t.transform.position, tank.transform.position) < 25);
 
+        mine.GetComponent<IDamageable>().AddDamage(1);
         KillAll(GameTeam.TeamBlue);
         TrumpManager trump = TrumpManager.Instance;
         Assert.True(Host.RunUntil(() => trump.AlreadyProclaimed, 3));
@@ -63,7 +64,7 @@ public class BattleTests
         GamePlayStats stats = trump.CurrentGamePlayStats;
         Assert.Equal(GameTeam.TeamRed, stats.Winner);
         Assert.Equal(1, stats.TeamStats[GameTeam.TeamRed].UnitsOkay[UnitType.MediumTank]);
-        Assert.Equal(1, stats.TeamStats[GameTeam.TeamRed].UnitsOkay[UnitType.LandMine]);
+        Assert.Equal(1, stats.TeamStats[GameTeam.TeamRed].UnitsKilled[UnitType.LandMine]);
         Assert.Equal(1, stats.TeamStats[GameTeam.TeamBlue].UnitsKilled[UnitType.LightTank]);
         Assert.Equal(1, stats.TeamStats[GameTeam.TeamBlue].UnitsUsed[UnitType.LightTank]);
         Assert.Equal(200, stats.TeamStats[GameTeam.TeamRed].TotalArmour);
@@ -72,7 +73,7 @@ public class BattleTests
         World.WaitFor("GamePlayStats");
         Assert.Same(stats, GameManager.Instance.LastGamePlayStats);
         Assert.Equal("Light tanks:\nMedium tanks:\nLand mines:\n\n", World.Find<Text>("StatsHeader").text);
-        Assert.Equal("- \n1 okay / 0 imm / 0 killed \n0 exploded / 1 not exploded\n\n", World.Find<Text>("StatsRed").text);
+        Assert.Equal("- \n1 okay / 0 imm / 0 killed \n1 exploded / 0 not exploded\n\n", World.Find<Text>("StatsRed").text);
         Assert.Equal("0 okay / 0 imm / 1 killed \n- \n- \n\n", World.Find<Text>("StatsBlue").text);
         Assert.Equal("Soviets: 1", World.Find<Text>("SummaryRed").text);
         Assert.Equal("Germans: 0", World.Find<Text>("SummaryBlue").text);

@@ -188,8 +188,6 @@ public class DamageTests
         Host.Frames(2);
         Assert.True(mine.GetComponent<UnitExplosiveController>().IsExploded);
         Assert.True(tank.GetComponent<UnitDamageController>().Damage >= 100);
-        Host.RunFor(0.6f);
-        Assert.True(mine == null);
 
         GameObject red = EngineTests.Spawn(GameTeam.TeamRed, UnitType.LightTank, new Vector3(20, 5, 0));
         red.GetComponent<TankIntelligence>().enabled = false;
@@ -225,6 +223,7 @@ public class DamageTests
         GameObject a = new GameObject("A");
         a.AddComponent<UnitExplosiveController>();
         a.AddComponent<ExplodeAfterDelay>().Delay = 1;
+        a.AddComponent<DestroyOnExplosion>().Delay = 0.5f;
         GameObject b = new GameObject("B");
         b.AddComponent<UnitExplosiveController>();
         b.AddComponent<ExplodeOnStart>();
@@ -242,6 +241,8 @@ public class DamageTests
         Host.RunFor(0.5f);
         Assert.True(d == null);
         Assert.True(a.GetComponent<UnitExplosiveController>().IsExploded);
+        Host.RunFor(0.55f);
+        Assert.True(a == null);
     }
 
     [Fact]

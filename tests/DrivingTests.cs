@@ -38,6 +38,7 @@ public class DrivingTests
         Assert.True(Left(tank)[0].motorTorque > Right(tank)[0].motorTorque);
         Assert.True(Right(tank)[0].motorTorque > 0);
         Assert.True(Left(tank)[0].steerAngle * Left(tank)[2].steerAngle < 0);
+        Assert.True(Left(tank).OrderBy(w => w.transform.localPosition.z).Last().steerAngle > 0);
         Assert.Equal(0, Left(tank)[1].steerAngle, 3);
         Assert.Equal(0, tank.GetComponent<UnitBrakeController>().Brake);
 
