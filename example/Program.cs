@@ -33,9 +33,22 @@ public static class Program
         GameObject.Find(brush).GetComponent<SelectableControl>().Select();
     }
 
+    /// <summary>A click on a button, which the event system passes on only while the button is interactable.</summary>
     public static void Press(string button)
     {
-        GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
+        Button pressed = GameObject.Find(button).GetComponent<Button>();
+        if (pressed.interactable && pressed.isActiveAndEnabled)
+        {
+            pressed.onClick.Invoke();
+        }
+    }
+
+    /// <summary>Typing into an input field and ending the edit.</summary>
+    public static void Type(string field, string text)
+    {
+        InputField input = GameObject.Find(field).GetComponent<InputField>();
+        input.text = text;
+        input.onEndEdit.Invoke(text);
     }
 
     public static int Main(string[] args)

@@ -185,15 +185,33 @@ public static class Scenes
         Activate();
     }
 
+    /// <summary>A slider showing an AudioManager volume when the scene opens and changing it when dragged.</summary>
+    private static void VolumeSlider(GameObject parent, string name, string method, float y)
+    {
+        GameObject go = Element(parent, name, 20, y, 200, 30);
+        Slider slider = go.AddComponent<Slider>();
+        AudioManagerAction action = go.AddComponent<AudioManagerAction>();
+        action.MethodName = method;
+        slider.onValueChanged.AddListener(action.ActionFloat);
+        AudioManagerLoader loader = go.AddComponent<AudioManagerLoader>();
+        loader.DependantBehaviour = slider;
+        loader.ManagerPropertyName = name;
+        loader.PropertyName = "value";
+    }
+
     private static void OptionsMenu()
     {
         GameObject canvas = Canvas();
-        Element(canvas, "MusicVolume", 20, 400, 200, 30).AddComponent<AudioManagerAction>().MethodName = "ChangeMusicVolume";
-        Element(canvas, "EffectsVolume", 20, 360, 200, 30).AddComponent<AudioManagerAction>().MethodName = "ChangeEffectsVolume";
+        VolumeSlider(canvas, "MusicVolume", "ChangeMusicVolume", 400);
+        VolumeSlider(canvas, "EffectsVolume", "ChangeEffectsVolume", 360);
         GameObject reset = Element(canvas, "ResetVolume", 20, 320, 200, 30);
-        reset.AddComponent<AudioManagerAction>().MethodName = "ResetVolume";
+        AudioManagerAction resetAction = reset.AddComponent<AudioManagerAction>();
+        resetAction.MethodName = "ResetVolume";
+        reset.AddComponent<Button>().onClick.AddListener(resetAction.Action);
         GameObject effect = Element(canvas, "PlayEffect", 20, 280, 200, 30);
-        effect.AddComponent<PlayEffectAction>().clip = Prefabs.Clip("Effect", 2);
+        PlayEffectAction effectAction = effect.AddComponent<PlayEffectAction>();
+        effectAction.clip = Prefabs.Clip("Effect", 2);
+        effect.AddComponent<Button>().onClick.AddListener(effectAction.Action);
         ActionButton(canvas, "Back", "GoBack", 240);
         BackOnEscape(canvas);
         Activate();
@@ -274,7 +292,15 @@ public static class Scenes
             textColor.SelectColor = Color.yellow;
         }
 
-        ActionButton(canvas, "Play", "GoToGamePlay", 150);
+        Button play = ActionButton(canvas, "Play", "GoToGamePlay", 150);
+        GameManagerLoader ready = play.gameObject.AddComponent<GameManagerLoader>();
+        ready.DependantBehaviour = play;
+        ready.GameManagerPropertyName = "IsReadyToPlay";
+        ready.PropertyName = "interactable";
+        foreach (SpawnMapPainter painter in painters.Values)
+        {
+            painter.OnUnitChanged.AddListener(ready.Reload);
+        }
         ActionButton(canvas, "Back", "GoBack", 20);
         if (campaign)
         {
@@ -286,9 +312,15 @@ public static class Scenes
             Button load = ActionButton(canvas, "Load", "LoadSandbox", 70);
             load.onClick.AddListener(painters[GameTeam.TeamRed].RefreshEditor);
             load.onClick.AddListener(painters[GameTeam.TeamBlue].RefreshEditor);
-            Element(canvas, "PlayCount", 200, 150, 100, 30).AddComponent<GameManagerAction>().MethodName = "SetupSandboxPlayCount";
-            canvas.transform.Find("PlayCount").GetComponent<GameManagerAction>().ConvertToInt = true;
-            Element(canvas, "SuperSpeed", 200, 110, 100, 30).AddComponent<GameManagerAction>().MethodName = "SetupSandboxSuperSpeed";
+            GameObject playCount = Element(canvas, "PlayCount", 200, 150, 100, 30);
+            GameManagerAction count = playCount.AddComponent<GameManagerAction>();
+            count.MethodName = "SetupSandboxPlayCount";
+            count.ConvertToInt = true;
+            playCount.AddComponent<InputField>().onEndEdit.AddListener(count.ValueChanged);
+            GameObject superSpeed = Element(canvas, "SuperSpeed", 200, 110, 100, 30);
+            GameManagerAction speed = superSpeed.AddComponent<GameManagerAction>();
+            speed.MethodName = "SetupSandboxSuperSpeed";
+            superSpeed.AddComponent<Toggle>().onValueChanged.AddListener(speed.ActionBool);
             GameObject maps = Element(canvas, "MapOption", 200, 70, 100, 30);
             Dropdown dropdown = maps.AddComponent<Dropdown>();
             dropdown.options.Add(new Dropdown.OptionData("Map 1"));
@@ -299,6 +331,10 @@ public static class Scenes
             MapOptionSwitcher switcher = maps.AddComponent<MapOptionSwitcher>();
             switcher.Action = switchScene;
             dropdown.onValueChanged.AddListener(value => switcher.ActionSceneName());
+            GameManagerLoader shown = maps.AddComponent<GameManagerLoader>();
+            shown.DependantBehaviour = switcher;
+            shown.GameManagerPropertyName = "SandboxMainGameScene";
+            shown.PropertyName = "SceneName";
         }
         BackOnEscape(canvas);
         Camera("Main Camera", new Vector3(0, 10, -10), Quaternion.identity);

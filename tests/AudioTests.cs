@@ -1,34 +1,36 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>J13: music, effects and volumes, background sounds sharing a source, and rate-limited one-shots.</summary>
 public class AudioTests
 {
     [Fact]
-    public void TheOptionsScreenChangesAndSavesVolumesAndPlaysAnEffectOverDuckedMusic()
+    public void TheOptionsSlidersChangeAndSaveVolumesThatShowAgainAfterARestartAndAnEffectDucksTheMusic()
     {
         World.StartIn("Sandbox");
+        string dataPath = Application.dataPath;
         GameManager.Instance.GoToOptions();
-        Host.Frames(2);
+        World.WaitFor("OptionsMenu");
         AudioManager audio = AudioManager.Instance;
         Assert.Equal(MusicTheme.MainMenu, audio.MusicTheme);
         Assert.True(audio.MusicAudioSource.isPlaying);
-        World.Find<AudioManagerAction>("MusicVolume").ActionFloat(1);
-        World.Find<AudioManagerAction>("EffectsVolume").ActionFloat(0.125f);
+        World.Find<Slider>("MusicVolume").value = 0.5f;
+        World.Find<Slider>("EffectsVolume").value = 0.125f;
         float decibels;
         audio.AudioMixer.GetFloat("SoundEffectsVolume", out decibels);
         Assert.Equal(-40, decibels, 3);
-        OptionsSave saved = SaveManager.Instance.LoadOptions(Application.dataPath + "/Options");
-        Assert.Equal(1, saved.MusicVolume, 3);
+        OptionsSave saved = SaveManager.Instance.LoadOptions(dataPath + "/Options");
+        Assert.Equal(0.5f, saved.MusicVolume, 3);
         Assert.Equal(0.125f, saved.EffectsVolume, 3);
 
-        World.Find<AudioManagerAction>("ResetVolume").Action();
+        Program.Press("ResetVolume");
         audio.AudioMixer.GetFloat("MusicVolume", out decibels);
         Assert.Equal(-10, decibels, 3);
-        Assert.Equal(1, SaveManager.Instance.LoadOptions(Application.dataPath + "/Options").MusicVolume, 3);
+        Assert.Equal(0.5f, SaveManager.Instance.LoadOptions(dataPath + "/Options").MusicVolume, 3);
 
-        World.Find<PlayEffectAction>("PlayEffect").Action();
+        Program.Press("PlayEffect");
         Assert.Equal("Effect", audio.EffectsAudioSource.clip.name);
         Assert.True(audio.EffectsAudioSource.isPlaying);
         Assert.Equal(0.08f, audio.MusicAudioSource.volume, 3);
@@ -36,6 +38,14 @@ public class AudioTests
         Assert.Equal(0.08f, audio.MusicAudioSource.volume, 3);
         Host.RunFor(0.2f);
         Assert.Equal(0.32f, audio.MusicAudioSource.volume, 3);
+
+        Game.Setup(dataPath, true);
+        Game.Load("Init");
+        World.WaitFor("Sandbox");
+        GameManager.Instance.GoToOptions();
+        World.WaitFor("OptionsMenu");
+        Assert.Equal(0.5f, World.Find<Slider>("MusicVolume").value, 3);
+        Assert.Equal(0.125f, World.Find<Slider>("EffectsVolume").value, 3);
     }
 
     [Fact]

@@ -170,7 +170,10 @@ public class BattleTests
         World.StartIn("Sandbox");
         Paint("RedLightTankBrush", "RedMap", 24, 24);
         Paint("BlueLightTankBrush", "BlueMap", 24, 24);
-        World.Find<GameManagerAction>("PlayCount").ValueChanged("2");
+        Program.Type("PlayCount", "2");
+        Program.Type("PlayCount", "two");
+        Program.Type("PlayCount", "99999999999");
+        Assert.Equal(2, GameManager.Instance.SandboxPlayCount);
         ToBattle();
         KillAll(GameTeam.TeamBlue);
         Assert.True(Host.RunUntil(() => GameManager.Instance.CurrentSandboxPlay == 2, 10));
@@ -193,7 +196,7 @@ public class BattleTests
         World.StartIn("Sandbox");
         Paint("RedLightTankBrush", "RedMap", 24, 24);
         Paint("BlueLightTankBrush", "BlueMap", 24, 24);
-        World.Find<GameManagerAction>("SuperSpeed").ActionBool(true);
+        World.Find<Toggle>("SuperSpeed").isOn = true;
         ToBattle();
         Assert.True(GameSpeedManager.Instance.SuperSpeed);
         Assert.Equal(300, TrumpManager.Instance.Timeout);

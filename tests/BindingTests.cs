@@ -1,45 +1,27 @@
 using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
 /// <summary>J14: loaders that bind manager values to screen objects, and the small screen controllers.</summary>
 public class BindingTests
 {
-    public class Target : MonoBehaviour
-    {
-        public SpawnMap Map;
-        public string Label;
-        public string Other;
-        public float Volume { get; set; }
-    }
-
-    private static T Loader<T>(Target target, string propertyName) where T : LoaderBase
-    {
-        GameObject go = new GameObject("Loader");
-        go.SetActive(false);
-        T loader = go.AddComponent<T>();
-        loader.DependantBehaviour = target;
-        loader.PropertyName = propertyName;
-        return loader;
-    }
-
     [Fact]
-    public void ALoaderBindsTheOneMemberOfTheValuesTypeOrTheNamedOneAndNamesWhatIsWrong()
+    public void ALoaderBindsTheNamedMemberOfTheValuesTypeAndNamesWhatIsWrong()
     {
         World.StartIn("Sandbox");
-        Target target = new GameObject("Target").AddComponent<Target>();
-        GameManagerLoader loader = Loader<GameManagerLoader>(target, "");
-        loader.GameManagerPropertyName = "GetCurrentRedMap";
-        loader.Reload();
-        Assert.NotNull(target.Map);
-
+        GameObject go = new GameObject("Loader");
+        go.SetActive(false);
+        Text label = go.AddComponent<Text>();
+        GameManagerLoader loader = go.AddComponent<GameManagerLoader>();
+        loader.DependantBehaviour = label;
         loader.GameManagerPropertyName = "SandboxMainGameScene";
         Assert.Equal("Multiple properties / fields of type 'String' were found on a specified behaviour. Specify PropertyName.",
             Assert.Throws<ArgumentException>(() => loader.Reload()).Message);
-        loader.PropertyName = "Other";
+        loader.PropertyName = "text";
         loader.Reload();
-        Assert.Equal("MainGame", target.Other);
+        Assert.Equal("MainGame", label.text);
         loader.PropertyName = "Missing";
         Assert.Equal("No field / property named 'Missing' of type 'String' was found on a specified behaviour.",
             Assert.Throws<ArgumentException>(() => loader.Reload()).Message);
@@ -49,55 +31,46 @@ public class BindingTests
         Assert.Equal("No field / property of type 'Int32' was found on specified behaviour.",
             Assert.Throws<ArgumentException>(() => loader.Reload()).Message);
         loader.ConvertToString = true;
-        loader.PropertyName = "Label";
+        loader.PropertyName = "text";
         loader.Reload();
-        Assert.Equal("0", target.Label);
+        Assert.Equal("0", label.text);
 
         loader.GameManagerPropertyName = "Nothing";
         Assert.Throws<ArgumentException>(() => loader.Reload());
         loader.DependantBehaviour = null;
         Assert.Equal("Dependant behaviour is missing.", Assert.Throws<ArgumentException>(() => loader.Reload()).Message);
-    }
 
-    [Fact]
-    public void TheAudioLoaderReadsAPropertyAndTheByNameLoaderFindsAnObject()
-    {
-        World.StartIn("Sandbox");
-        Target target = new GameObject("Target").AddComponent<Target>();
-        AudioManagerLoader audio = Loader<AudioManagerLoader>(target, "Volume");
-        audio.ManagerPropertyName = "MusicVolume";
-        audio.gameObject.SetActive(true);
-        Assert.Equal(1, target.Volume, 3);
+        GameManager.Instance.GoToOptions();
+        World.WaitFor("OptionsMenu");
+        AudioManagerLoader audio = World.Find<AudioManagerLoader>("MusicVolume");
         audio.ManagerPropertyName = "MusicEnabled";
         Assert.Throws<ArgumentException>(() => audio.Reload());
         audio.ManagerPropertyName = "Missing";
         Assert.Throws<ArgumentException>(() => audio.Reload());
-
-        BindingTarget holder = new GameObject("Holder").AddComponent<BindingTarget>();
-        ByNameLoader byName = new GameObject("ByName").AddComponent<ByNameLoader>();
-        byName.DependantBehaviour = holder;
-        byName.PropertyName = "Found";
-        byName.ObjectName = "Target";
-        byName.Reload();
-        Assert.Same(target.gameObject, holder.Found);
-        byName.ObjectName = "Nobody";
-        Assert.Throws<NullReferenceException>(() => byName.Reload());
     }
 
     [Fact]
-    public void TheMapOptionSwitchesTheSandboxBattleSceneBothWays()
+    public void TheMapOptionShowsTheMapPlayLoadsAfterReenteringTheSandbox()
     {
         World.StartIn("Sandbox");
         Dropdown dropdown = World.Find<Dropdown>("MapOption");
-        MapOptionSwitcher switcher = dropdown.GetComponent<MapOptionSwitcher>();
         dropdown.value = 2;
-        Assert.Equal("MainGame3", GameManager.Instance.SandboxMainGameScene);
         dropdown.value = 0;
         Assert.Equal("MainGame", GameManager.Instance.SandboxMainGameScene);
-        switcher.SceneName = "MainGame2";
-        Assert.Equal(1, dropdown.value);
-        switcher.SceneName = "MainGame";
-        Assert.Equal("Map 1", dropdown.options[dropdown.value].text);
+        dropdown.value = 2;
+        Program.Press("Back");
+        World.WaitFor("MainMenu");
+        Program.Press("Sandbox");
+        World.WaitFor("Sandbox");
+        dropdown = World.Find<Dropdown>("MapOption");
+        Assert.Equal("Map 3", dropdown.options[dropdown.value].text);
+
+        Program.ChooseBrush("RedLightTankBrush");
+        Program.ClickCell("RedMap", 10, 10, PointerEventData.InputButton.Left);
+        Program.ChooseBrush("BlueLightTankBrush");
+        Program.ClickCell("BlueMap", 10, 10, PointerEventData.InputButton.Left);
+        Program.Press("Play");
+        World.WaitFor("MainGame3");
     }
 
     [Fact]
@@ -107,8 +80,13 @@ public class BindingTests
         GameObject source = new GameObject("Source");
         source.AddComponent<Text>().text = "copied";
         GameObject copy = new GameObject("Copy");
+        copy.SetActive(false);
         copy.AddComponent<Text>();
-        copy.AddComponent<TextCopyFromOther>().CopySource = source;
+        ByNameLoader byName = copy.AddComponent<ByNameLoader>();
+        byName.DependantBehaviour = copy.AddComponent<TextCopyFromOther>();
+        byName.PropertyName = "CopySource";
+        byName.ObjectName = "Source";
+        copy.SetActive(true);
         GameObject campaign = new GameObject("Campaign");
         campaign.AddComponent<Text>();
         campaign.AddComponent<CampaignInfoController>();
@@ -157,9 +135,4 @@ public class BindingTests
         Assert.Equal(0, quote.Text.color.a);
         Assert.Equal(0, quote.Shadow.color.a);
     }
-}
-
-public class BindingTarget : MonoBehaviour
-{
-    public GameObject Found;
 }

@@ -76,6 +76,7 @@ public class CampaignTests
         World.WaitFor("CampaignEditor");
         Assert.Equal("German campaign: Level 1", World.Find<Text>("CampaignInfo").text);
         Assert.Equal("NO UNIT LIMIT\nMONEY LEFT: 1300", World.Find<Text>("BlueInfo").text);
+        Assert.False(World.Find<Button>("Play").interactable);
         Program.ChooseBrush("BlueHeavyTankBrush");
         Program.ClickCell("BlueMap", 24, 30, PointerEventData.InputButton.Left);
         Host.Frame();

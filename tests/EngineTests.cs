@@ -136,21 +136,6 @@ public class EngineTests
     }
 
     [Fact]
-    public void MusicVolumeGoesToTheMixerInDecibelsAndComesBackFromTheOptionsFile()
-    {
-        World.StartIn("Sandbox");
-        string dataPath = Application.dataPath;
-        AudioManager.Instance.ChangeMusicVolume(0.125f);
-        float decibels;
-        Assert.True(AudioManager.Instance.AudioMixer.GetFloat("MusicVolume", out decibels));
-        Assert.Equal(-40, decibels, 3);
-
-        Game.Setup(dataPath, true);
-        Game.Load("Init");
-        Assert.Equal(0.125f, AudioManager.Instance.MusicVolume, 3);
-    }
-
-    [Fact]
     public void DamagePaintsTheUnitsPartsWithTheDamageMaterialUntilTheBlinkEnds()
     {
         World.Setup();

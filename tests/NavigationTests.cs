@@ -76,32 +76,6 @@ public class NavigationTests
     }
 
     [Fact]
-    public void ActionsCallTheManagerWithTheirValueAndDropTextThatIsNoNumber()
-    {
-        World.StartIn("Sandbox");
-        GameManager manager = GameManager.Instance;
-        GameManagerAction action = new GameObject("Action").AddComponent<GameManagerAction>();
-        action.MethodName = "SetupSaveGame";
-        action.ActionStr("Mine");
-        Assert.Equal("Mine", manager.SandboxSaveGame);
-        action.MethodName = "SetupSandboxSuperSpeed";
-        action.ActionBool(true);
-        Assert.True(manager.SandboxSuperSpeed);
-        action.MethodName = "SetupSandboxPlayCount";
-        action.ActionInt(2);
-        Assert.Equal(2, manager.SandboxPlayCount);
-        action.ConvertToInt = true;
-        action.ValueChanged("4");
-        Assert.Equal(4, manager.SandboxPlayCount);
-        action.ValueChanged("four");
-        action.ValueChanged("99999999999");
-        Assert.Equal(4, manager.SandboxPlayCount);
-        action.MethodName = "GoToOptions";
-        action.Action();
-        Next("OptionsMenu");
-    }
-
-    [Fact]
     public void TheSplashPanelShowsOnlyDuringTheWaitBeforeABattle()
     {
         World.StartIn("MainMenu", false);

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -48,6 +49,29 @@ public class SandboxTests
         painter.Click(Program.Pointer("RedMap", 5, 5, PointerEventData.InputButton.Left));
         Assert.Equal(0, editor.UnitCount);
         Assert.Null(painter.CurrentBrush);
+    }
+
+    [Fact]
+    public void PlayCanBePressedOnlyWhileBothMapsHoldAUnit()
+    {
+        World.StartIn("Sandbox");
+        Button play = World.Find<Button>("Play");
+        Assert.False(play.interactable);
+        Program.Press("Play");
+        Host.RunFor(2);
+        Assert.Equal("Sandbox", SceneManager.GetActiveScene().name);
+
+        Program.ChooseBrush("RedLightTankBrush");
+        Program.ClickCell("RedMap", 10, 10, PointerEventData.InputButton.Left);
+        Assert.False(play.interactable);
+        Program.ChooseBrush("BlueLightTankBrush");
+        Program.ClickCell("BlueMap", 10, 10, PointerEventData.InputButton.Left);
+        Assert.True(play.interactable);
+        Program.ClickCell("BlueMap", 10, 10, PointerEventData.InputButton.Right);
+        Assert.False(play.interactable);
+        Program.ClickCell("BlueMap", 10, 10, PointerEventData.InputButton.Left);
+        Program.Press("Play");
+        World.WaitFor("MainGame");
     }
 
     [Fact]

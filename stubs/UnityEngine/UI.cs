@@ -18,11 +18,21 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) { m_Listeners.Add(call); }
         public void RemoveListener(UnityAction call) { m_Listeners.Remove(call); }
 
+        /// <summary>A listener on a destroyed object is not called.</summary>
+        internal static bool Live(Delegate call)
+        {
+            Object target = call.Target as Object;
+            return ReferenceEquals(target, null) || target != null;
+        }
+
         public void Invoke()
         {
             foreach (UnityAction call in m_Listeners.ToArray())
             {
-                call();
+                if (Live(call))
+                {
+                    call();
+                }
             }
         }
     }
@@ -39,7 +49,10 @@ namespace UnityEngine.Events
         {
             foreach (UnityAction<T0> call in m_Listeners.ToArray())
             {
-                call(arg0);
+                if (UnityEvent.Live(call))
+                {
+                    call(arg0);
+                }
             }
         }
     }
@@ -187,7 +200,7 @@ namespace UnityEngine.UI
 {
     using UnityEngine.Events;
 
-    public class Graphic : Behaviour
+    public class Graphic : MonoBehaviour
     {
         public Color color = Color.white;
     }
@@ -231,7 +244,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Selectable : Behaviour
+    public class Selectable : MonoBehaviour
     {
         public bool interactable = true;
         public ColorBlock colors = ColorBlock.defaultColorBlock;
@@ -269,5 +282,52 @@ namespace UnityEngine.UI
                 }
             }
         }
+    }
+
+    public class Slider : Selectable
+    {
+        public UnityEvent<float> onValueChanged = new UnityEvent<float>();
+        [SerializeField] private float m_Value;
+
+        /// <summary>Between 0 and 1; a change calls onValueChanged.</summary>
+        public float value
+        {
+            get { return m_Value; }
+            set
+            {
+                float clamped = Mathf.Clamp01(value);
+                if (clamped != m_Value)
+                {
+                    m_Value = clamped;
+                    onValueChanged.Invoke(m_Value);
+                }
+            }
+        }
+    }
+
+    public class Toggle : Selectable
+    {
+        public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
+        [SerializeField] private bool m_IsOn;
+
+        public bool isOn
+        {
+            get { return m_IsOn; }
+            set
+            {
+                if (value != m_IsOn)
+                {
+                    m_IsOn = value;
+                    onValueChanged.Invoke(m_IsOn);
+                }
+            }
+        }
+    }
+
+    /// <summary>Holds the typed text; the event system calls onEndEdit when the user ends an edit.</summary>
+    public class InputField : Selectable
+    {
+        public string text = "";
+        public UnityEvent<string> onEndEdit = new UnityEvent<string>();
     }
 }
