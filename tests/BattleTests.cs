@@ -52,9 +52,9 @@ public class BattleTests
         Assert.Equal(new Vector2(-20, 40), new Vector2(tank.transform.position.x, tank.transform.position.z));
         Assert.Equal(new Vector3(-14.5f, 0, 10.5f), mine.transform.position);
         Assert.Equal(new Vector2(0, -25), new Vector2(blue.transform.position.x, blue.transform.position.z));
-        Assert.Equal(180, tank.transform.eulerAngles.y, 1);
-        Assert.DoesNotContain(GameObject.FindGameObjectsWithTag("Tree"), t => Vector3.Distance(t.transform.position, tank.transform.position) < 5);
-        Assert.Contains(GameObject.FindGameObjectsWithTag("Tree"), t => Vector3.Distance(t.transform.position, tank.transform.position) < 25);
+        Assert.Equal(0, Quaternion.Angle(Quaternion.Euler(0, 180, 0), tank.transform.rotation), 0);
+        Assert.DoesNotContain(Object.FindObjectsOfType<TreeFallController>(), t => Vector3.Distance(t.transform.position, tank.transform.position) < 5);
+        Assert.Contains(Object.FindObjectsOfType<TreeFallController>(), t => Vector3.Distance(t.transform.position, tank.transform.position) < 25);
 
         mine.GetComponent<IDamageable>().AddDamage(1);
         KillAll(GameTeam.TeamBlue);

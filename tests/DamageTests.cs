@@ -92,6 +92,7 @@ public class DamageTests
     {
         World.Setup();
         GameObject tank = EngineTests.Spawn(GameTeam.TeamBlue, UnitType.LightTank, new Vector3(3, 0, 0));
+        GameObject skipped = EngineTests.Spawn(GameTeam.TeamBlue, UnitType.Artillery, new Vector3(-3, 0, 0));
         GameObject part = new GameObject("Part");
         part.transform.SetParent(tank.transform, false);
         part.layer = tank.layer;
@@ -102,7 +103,7 @@ public class DamageTests
         AddDamageOnExplosion damage = bomb.AddComponent<AddDamageOnExplosion>();
         damage.Radius = 6;
         damage.DamageAmount = 20;
-        damage.SkipUnitTypes = new UnitType[0];
+        damage.SkipUnitTypes = new[] { UnitType.Artillery };
         ExplosionForceOnExplosion force = bomb.AddComponent<ExplosionForceOnExplosion>();
         force.Force = 20000;
         force.Radius = 6;
@@ -113,6 +114,7 @@ public class DamageTests
         Assert.Equal(5, tank.GetComponent<UnitDamageController>().Damage);
         bomb.GetComponent<UnitExplosiveController>().Explode(new Vector3(0, 1, 0));
         Assert.Equal(25, tank.GetComponent<UnitDamageController>().Damage);
+        Assert.Equal(0, skipped.GetComponent<UnitDamageController>().Damage);
         Assert.True(tank.GetComponent<Rigidbody>().velocity.x > 0);
         Assert.True(bomb.GetComponent<Animator>().GetBool("Explosion"));
     }

@@ -155,9 +155,9 @@ public class DrivingTests
         GameObject other = EngineTests.Spawn(GameTeam.TeamRed, UnitType.LightTank, new Vector3(-20, 0, 30));
         other.GetComponent<TankIntelligence>().enabled = false;
         other.GetComponent<CollisionAvoidanceEnhancement>().CollisionAnchor = new Vector3(0, 1, 0);
-        Assert.Empty(GameObject.FindGameObjectsWithTag("Tree"));
+        Assert.Empty(Object.FindObjectsOfType<TreeFallController>());
         Host.RunFor(0.5f);
-        GameObject tree = GameObject.FindGameObjectsWithTag("Tree").Single();
+        GameObject tree = Object.FindObjectsOfType<TreeFallController>().Single().gameObject;
         Assert.Equal(new Vector3(-20, 0, 40), tree.transform.position);
         Assert.False(other.GetComponent<CollisionAvoidanceEnhancement>().LastHitResult);
     }

@@ -18,6 +18,7 @@ public class NavigationTests
     public void TheMenuButtonsAndTheEscapeKeyMoveBetweenScreensWithTheirMusic()
     {
         World.StartIn("MainMenu", false);
+        Assert.InRange(Time.time, 3, 3.2f);
         Assert.Equal("Pre-alpha release 1.0.0.0", World.Find<Text>("Version").text);
         Assert.Equal(MusicTheme.MainMenu, AudioManager.Instance.MusicTheme);
         Assert.Equal("Menu", AudioManager.Instance.MusicAudioSource.clip.name);

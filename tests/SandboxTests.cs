@@ -36,14 +36,15 @@ public class SandboxTests
         Host.Frame();
         SpawnMapEditor editor = GameManager.Instance.RedSandboxMapEditor;
         Assert.Equal(2, editor.UnitCount);
-        Assert.Equal(2, painter.transform.childCount);
+        Assert.Equal(2, painter.transform.Cast<Transform>().Count());
+        Assert.Equal(painter.CurrentBrush.Color, painter.transform.Cast<Transform>().First().GetComponent<Image>().color);
         Assert.Equal("UNITS ADDED: 2\nMONEY SPENT: 200", World.Find<Text>("RedInfo").text);
 
         painter.Drag(Program.Pointer("RedMap", 3, 1, PointerEventData.InputButton.Right));
         painter.Drag(Program.Pointer("RedMap", 0, 0, PointerEventData.InputButton.Middle));
         Host.Frame();
         Assert.Equal(0, editor.UnitCount);
-        Assert.Equal(0, painter.transform.childCount);
+        Assert.Empty(painter.transform);
 
         light.Unselect();
         painter.Click(Program.Pointer("RedMap", 5, 5, PointerEventData.InputButton.Left));
@@ -75,7 +76,7 @@ public class SandboxTests
     }
 
     [Fact]
-    public void TheEditorRefusesCellsOutsideTheGridTakenCellsAndUnitsPastItsLimit()
+    public void TheEditorRefusesCellsOutsideTheGridTakenCellsAndUnitsPastItsLimits()
     {
         World.Setup();
         SpawnMapEditor editor = new GameObject("Map").AddComponent<SpawnMapEditor>();
@@ -83,6 +84,7 @@ public class SandboxTests
         SpawnMapBrush brush = ScriptableObject.CreateInstance<SpawnMapBrush>();
         brush.Width = 3;
         brush.Height = 2;
+        brush.Cost = 200;
         Assert.Null(editor.Draw(brush, 8, 0));
         Assert.Null(editor.Draw(brush, -1, 0));
         Assert.NotNull(editor.Draw(brush, 0, 0));
@@ -99,6 +101,9 @@ public class SandboxTests
         Assert.Null(editor.Erase(9, 9));
         Assert.Same(editor.Units[1], editor.Erase(5, 1));
         Assert.True(editor.AreaEmpty(3, 0, 3, 2));
+        editor.MoneyLimit = 500;
+        Assert.Null(editor.Draw(brush, 3, 0));
+        Assert.Equal(400, editor.MoneySpent);
     }
 
     [Fact]
@@ -112,15 +117,15 @@ public class SandboxTests
         editor.Draw(brush, 20, 20);
         painter.RefreshEditor();
         Host.Frame();
-        Assert.Equal(2, painter.transform.childCount);
-        RectTransform pixel = (RectTransform)painter.transform.GetChild(0);
+        Assert.Equal(2, painter.transform.Cast<Transform>().Count());
+        RectTransform pixel = (RectTransform)painter.transform.Cast<Transform>().First();
         Assert.Equal(new Vector2(0.2f, 0.2f), pixel.anchorMin);
         Assert.Equal(new Vector2(0.24f, 0.24f), pixel.anchorMax);
 
         painter.Clear();
         Host.Frame();
         Assert.Equal(0, editor.UnitCount);
-        Assert.Equal(0, painter.transform.childCount);
+        Assert.Empty(painter.transform);
     }
 
     [Fact]
@@ -157,7 +162,7 @@ public class SandboxTests
         Host.Frame();
         Assert.False(panel.gameObject.activeSelf);
         Assert.False(loader.Loaded);
-        Assert.Equal(0, loader.transform.childCount);
+        Assert.Empty(loader.transform);
     }
 
     [Fact]
@@ -185,8 +190,8 @@ public class SandboxTests
         Assert.Equal(UnitType.HeavyTank, manager.RedSandboxMapEditor.Units.Single().Brush.UnitIdent.UnitType);
         Assert.Equal(5, manager.RedSandboxMapEditor.Units.Single().X);
         Assert.Equal(new[] { UnitType.AntiTank, UnitType.LandMine }, manager.BlueSandboxMapEditor.Units.Select(u => u.Brush.UnitIdent.UnitType));
-        Assert.Equal(1, World.Find<SpawnMapPainter>("RedMap").transform.childCount);
-        Assert.Equal(2, World.Find<SpawnMapPainter>("BlueMap").transform.childCount);
+        Assert.Single(World.Find<SpawnMapPainter>("RedMap").transform);
+        Assert.Equal(2, World.Find<SpawnMapPainter>("BlueMap").transform.Cast<Transform>().Count());
     }
 
     [Fact]

@@ -59,18 +59,18 @@ public class TerrainTests
         GameObject terrain = Field();
         TerrainTreeController trees = terrain.GetComponent<TerrainTreeController>();
         TerrainData data = terrain.GetComponent<Terrain>().terrainData;
-        Assert.Empty(GameObject.FindGameObjectsWithTag("Tree"));
+        Assert.Empty(Object.FindObjectsOfType<TreeFallController>());
 
         trees.ReplaceWithRealTrees(new Vector3(-20, 0, 38), 5);
-        GameObject tree = GameObject.FindGameObjectsWithTag("Tree").Single();
+        GameObject tree = Object.FindObjectsOfType<TreeFallController>().Single().gameObject;
         Assert.Equal(new Vector3(-20, 0, 40), tree.transform.position);
         Assert.Equal(0, data.GetTreeInstance(10).heightScale);
         Assert.Equal(Color.white * new Color(0.2f, 0.5f, 0.2f), tree.GetComponent<Renderer>().material.color);
 
         trees.OnTerrainCollision(null, new Vector3(22, 0, 28));
-        Assert.Equal(2, GameObject.FindGameObjectsWithTag("Tree").Length);
+        Assert.Equal(2, Object.FindObjectsOfType<TreeFallController>().Length);
         trees.OnTerrainCollision(null, new Vector3(0, 0, 0));
-        Assert.Equal(2, GameObject.FindGameObjectsWithTag("Tree").Length);
+        Assert.Equal(2, Object.FindObjectsOfType<TreeFallController>().Length);
 
         Object.Destroy(trees);
         Host.Frame();
@@ -83,7 +83,7 @@ public class TerrainTests
         World.StartIn("Sandbox");
         GameManager.Instance.GoToGamePlay();
         Assert.True(Host.RunUntil(() => Terrain.activeTerrain != null, 3));
-        Assert.Equal(12, GameObject.FindGameObjectsWithTag("Tree").Length);
+        Assert.Equal(12, Object.FindObjectsOfType<TreeFallController>().Length);
         Assert.All(Terrain.activeTerrain.terrainData.treeInstances, t => Assert.Equal(0, t.heightScale));
     }
 
@@ -163,8 +163,8 @@ public class TerrainTests
         Host.RunFor(0.6f);
 
         Assert.False(skinned.enabled);
-        Mesh baked = wrecks[0].transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh;
-        Assert.Same(baked, wrecks[1].transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh);
+        Mesh baked = wrecks[0].transform.Cast<Transform>().First().GetComponent<MeshFilter>().sharedMesh;
+        Assert.Same(baked, wrecks[1].transform.Cast<Transform>().First().GetComponent<MeshFilter>().sharedMesh);
         WreckMeshDeformation deformation = wrecks[0].GetComponent<WreckMeshDeformation>();
         Vector3 expected = box.vertices[1] + deformation.ComputeDeformation(1, box.vertices[1]) * 0.5f;
         Assert.True(Vector3.Distance(expected, baked.vertices[1]) < 1e-4f);
@@ -172,7 +172,7 @@ public class TerrainTests
         deformation._DeformationAmount = 1;
         Host.Frame();
         Assert.True(skinned.enabled);
-        Assert.False(wrecks[0].transform.GetChild(0).gameObject.activeSelf);
+        Assert.False(wrecks[0].transform.Cast<Transform>().First().gameObject.activeSelf);
     }
 
     [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 public class ViewTests
 {
     [Fact]
-    public void TheCameraOrbitsWithTheMouseAndWalksAlongItsAxes()
+    public void TheCameraOrbitsWithTheMouseAndWalksAlongItsAxesPitchedOnlyWhenRelative()
     {
         World.Setup();
         GameObject camera = new GameObject("Camera");
@@ -17,7 +17,7 @@ public class ViewTests
         Host.SetAxis("Mouse X", 1.5f);
         Host.Frames(60);
         Host.SetAxis("Mouse X", 0);
-        Assert.Equal(90, camera.transform.eulerAngles.y, 1);
+        Assert.Equal(0, Quaternion.Angle(Quaternion.Euler(0, 90, 0), camera.transform.rotation), 0);
 
         Host.SetAxis("Forward", 1);
         Host.Frame();
@@ -26,21 +26,15 @@ public class ViewTests
         Host.SetAxis("Up", 1);
         Host.Frame();
         Assert.Equal(new Vector3(2, 1, 0), camera.transform.position);
-    }
 
-    [Fact]
-    public void GlobalWalkIgnoresThePitchAndRelativeWalkFollowsIt()
-    {
-        World.Setup();
-        GameObject camera = new GameObject("Camera");
+        Host.SetAxis("Up", 0);
+        camera.GetComponent<MouseOrbitController>().enabled = false;
         camera.transform.rotation = Quaternion.Euler(90, 0, 0);
-        AxisWalkController walk = camera.AddComponent<AxisWalkController>();
-        Host.SetAxis("Forward", 1);
         Host.Frame();
-        Assert.Equal(new Vector3(0, -1, 0), camera.transform.position);
-        walk.RelativeMode = false;
+        Assert.Equal(new Vector3(2, 1, 0), camera.transform.position);
+        walk.RelativeMode = true;
         Host.Frame();
-        Assert.Equal(new Vector3(0, -1, 0), camera.transform.position);
+        Assert.Equal(new Vector3(2, 0, 0), camera.transform.position);
     }
 
     [Fact]
@@ -57,8 +51,8 @@ public class ViewTests
         demo.transform.rotation = Quaternion.Euler(0, 90, 0);
         demo.AddComponent<DemoCamera>().move = new Vector3(0, 0, 0.5f);
         Host.Frames(60);
-        Assert.Equal(30, spin.transform.eulerAngles.y, 1);
-        Assert.Equal(45, kept.transform.eulerAngles.y, 1);
+        Assert.Equal(0, Quaternion.Angle(Quaternion.Euler(0, 30, 0), spin.transform.rotation), 0);
+        Assert.Equal(0, Quaternion.Angle(Quaternion.Euler(0, 45, 0), kept.transform.rotation), 0);
         Assert.Equal(new Vector3(30, 0, 0), demo.transform.position);
     }
 

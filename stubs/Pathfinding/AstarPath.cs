@@ -14,10 +14,7 @@ public class AstarPath : MonoBehaviour
     public int width = 100;
     public int depth = 100;
     public float nodeSize = 1;
-    public float collisionHeight = 2;
     public LayerMask obstacleMask;
-    public NumNeighbours neighbours = NumNeighbours.Eight;
-    public Heuristic heuristic = Heuristic.Euclidean;
 
     private GridGraph Graph;
     private readonly List<KeyValuePair<Path, OnPathDelegate>> Pending = new List<KeyValuePair<Path, OnPathDelegate>>();
@@ -57,7 +54,6 @@ public class AstarPath : MonoBehaviour
 
     internal void Queue(Path p, OnPathDelegate callback)
     {
-        p.PipelineState = PathState.PathQueue;
         Pending.Add(new KeyValuePair<Path, OnPathDelegate>(p, callback));
     }
 
@@ -76,7 +72,7 @@ public class AstarPath : MonoBehaviour
         }
     }
 
-    public void Scan()
+    private void Scan()
     {
         Graph = new GridGraph(this);
     }
@@ -91,23 +87,23 @@ public class AstarPath : MonoBehaviour
     private void FindPath(Path p)
     {
         ABPath ab = p as ABPath;
-        p.PipelineState = PathState.Processing;
         GridGraph g = Grid;
         GraphNode start = g.GetNearest(ab.startPoint);
         GraphNode end = g.GetNearest(ab.endPoint);
         if (start == null || end == null)
         {
-            p.Fail("No walkable node near the start or the end");
+            // No walkable node near the start or the end.
+            p.Fail();
         }
-        else if (!g.Search(start, end, p, heuristic))
+        else if (!g.Search(start, end, p))
         {
-            p.Fail("No route from the start to the end");
+            // No route from the start to the end.
+            p.Fail();
         }
         else
         {
             p.CompleteState = PathCompleteState.Complete;
         }
-        p.PipelineState = PathState.Returned;
     }
 }
 
@@ -115,6 +111,8 @@ namespace Pathfinding
 {
     internal class GridGraph : NavGraph, IUpdatableGraph
     {
+        /// <summary>How high above a node an obstacle still blocks it.</summary>
+        private const float CollisionHeight = 2;
         private readonly AstarPath Owner;
         private readonly GraphNode[,] Nodes;
 
@@ -159,12 +157,12 @@ namespace Pathfinding
                 area.Encapsulate((Vector3)node.position);
             }
             float radius = Owner.nodeSize / 2;
-            Collider[] obstacles = Physics.OverlapSphere(area.center, area.extents.magnitude + radius + Owner.collisionHeight, Owner.obstacleMask, QueryTriggerInteraction.Ignore);
+            Collider[] obstacles = Physics.OverlapSphere(area.center, area.extents.magnitude + radius + CollisionHeight, Owner.obstacleMask, QueryTriggerInteraction.Ignore);
             List<Bounds> boxes = obstacles.Select(c => c.bounds).ToList();
             foreach (GraphNode node in list)
             {
                 Vector3 p = (Vector3)node.position;
-                node.Walkable = !boxes.Any(b => b.max.y >= p.y && b.min.y <= p.y + Owner.collisionHeight
+                node.Walkable = !boxes.Any(b => b.max.y >= p.y && b.min.y <= p.y + CollisionHeight
                     && new Vector2(Mathf.Max(0, Mathf.Max(b.min.x - p.x, p.x - b.max.x)), Mathf.Max(0, Mathf.Max(b.min.z - p.z, p.z - b.max.z))).magnitude < radius);
             }
         }
@@ -195,7 +193,7 @@ namespace Pathfinding
                 for (int dz = -1; dz <= 1; dz++)
                 {
                     bool diagonal = dx != 0 && dz != 0;
-                    if ((dx == 0 && dz == 0) || (diagonal && Owner.neighbours == NumNeighbours.Four))
+                    if (dx == 0 && dz == 0)
                     {
                         continue;
                     }
@@ -222,33 +220,21 @@ namespace Pathfinding
             return n != null && n.Walkable;
         }
 
-        private static float Estimate(GraphNode a, GraphNode b, Heuristic heuristic)
+        /// <summary>The straight-line distance, which never overestimates a route.</summary>
+        private static float Estimate(GraphNode a, GraphNode b)
         {
-            Vector3 d = (Vector3)a.position - (Vector3)b.position;
-            float dx = Mathf.Abs(d.x);
-            float dz = Mathf.Abs(d.z);
-            switch (heuristic)
-            {
-                case Heuristic.Manhattan:
-                    return dx + dz;
-                case Heuristic.DiagonalManhattan:
-                    return Mathf.Max(dx, dz) + (Mathf.Sqrt(2) - 1) * Mathf.Min(dx, dz);
-                case Heuristic.None:
-                    return 0;
-                default:
-                    return d.magnitude;
-            }
+            return Vector3.Distance((Vector3)a.position, (Vector3)b.position);
         }
 
         /// <summary>A* from start to end; fills the path's nodes and points.</summary>
-        internal bool Search(GraphNode start, GraphNode end, Path p, Heuristic heuristic)
+        internal bool Search(GraphNode start, GraphNode end, Path p)
         {
             Dictionary<GraphNode, float> cost = new Dictionary<GraphNode, float>();
             Dictionary<GraphNode, GraphNode> from = new Dictionary<GraphNode, GraphNode>();
             HashSet<GraphNode> closed = new HashSet<GraphNode>();
             PriorityQueue<GraphNode, float> open = new PriorityQueue<GraphNode, float>();
             cost[start] = 0;
-            open.Enqueue(start, Estimate(start, end, heuristic));
+            open.Enqueue(start, Estimate(start, end));
             while (open.Count > 0)
             {
                 GraphNode current = open.Dequeue();
@@ -276,7 +262,7 @@ namespace Pathfinding
                     {
                         cost[next] = g;
                         from[next] = current;
-                        open.Enqueue(next, g + Estimate(next, end, heuristic));
+                        open.Enqueue(next, g + Estimate(next, end));
                     }
                 }
             }

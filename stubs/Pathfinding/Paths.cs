@@ -31,18 +31,9 @@ namespace Pathfinding
         }
     }
 
-    public struct Progress
-    {
-        public float progress;
-        public string description;
-    }
+    public struct Progress { }
 
-    public struct GraphHitInfo
-    {
-        public Vector3 origin;
-        public Vector3 point;
-        public GraphNode node;
-    }
+    public struct GraphHitInfo { }
 
     /// <summary>One cell of the grid.</summary>
     public class GraphNode
@@ -76,11 +67,7 @@ namespace Pathfinding
     {
         public List<Vector3> vectorPath = new List<Vector3>();
         public List<GraphNode> path = new List<GraphNode>();
-        public PathState PipelineState = PathState.Created;
         public PathCompleteState CompleteState = PathCompleteState.NotCalculated;
-        public string errorLog = "";
-
-        public bool error { get { return CompleteState == PathCompleteState.Error; } }
 
         public float GetTotalLength()
         {
@@ -92,11 +79,11 @@ namespace Pathfinding
             return length;
         }
 
-        internal void Fail(string message)
+        /// <summary>Empties the path and marks it as an error.</summary>
+        internal void Fail()
         {
             vectorPath.Clear();
             path.Clear();
-            errorLog = message;
             CompleteState = PathCompleteState.Error;
         }
     }
@@ -126,10 +113,6 @@ namespace Pathfinding
         public bool updateErosion = true;
         public bool trackChangedNodes;
         internal readonly List<KeyValuePair<GraphNode, bool>> Backup = new List<KeyValuePair<GraphNode, bool>>();
-
-        public GraphUpdateObject() { }
-
-        public GraphUpdateObject(Bounds b) { bounds = b; }
 
         /// <summary>Puts back the walkability of every node this update changed.</summary>
         public void RevertFromBackup()

@@ -5,8 +5,6 @@ using UnityEngine;
 
 public class Seeker : MonoBehaviour
 {
-    private Path LastPath;
-
     public ABPath GetNewPath(Vector3 start, Vector3 end)
     {
         return ABPath.Construct(start, end);
@@ -15,10 +13,10 @@ public class Seeker : MonoBehaviour
     /// <summary>Queues the path on the active AstarPath, which searches it and calls back on its next update.</summary>
     public Path StartPath(Path p, OnPathDelegate callback, int graphMask)
     {
-        LastPath = p;
         if (AstarPath.active == null)
         {
-            p.Fail("No AstarPath object in the scene");
+            // No AstarPath object in the scene.
+            p.Fail();
             if (callback != null)
             {
                 callback(p);
@@ -31,9 +29,8 @@ public class Seeker : MonoBehaviour
         return p;
     }
 
-    /// <summary>Drops this seeker's claim on its last path.</summary>
+    /// <summary>Paths are not pooled here, so there is no claim to drop.</summary>
     public void ReleaseClaimedPath()
     {
-        LastPath = null;
     }
 }

@@ -8,16 +8,12 @@ namespace UnityEngine
     {
         public float length { get; private set; }
         public int samples { get; private set; }
-        public int frequency { get; private set; }
-        public int channels { get; private set; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             AudioClip clip = new AudioClip();
             clip.name = name;
             clip.samples = lengthSamples;
-            clip.channels = channels;
-            clip.frequency = frequency;
             clip.length = (float)lengthSamples / frequency;
             return clip;
         }

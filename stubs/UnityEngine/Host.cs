@@ -118,7 +118,7 @@ namespace UnityEngine
         public static float fixedTime { get; internal set; }
         public static float fixedDeltaTime { get; set; }
         public static float timeScale { get; set; }
-        public static float maximumDeltaTime { get; set; }
+        public static float maximumDeltaTime { get; private set; }
         public static int frameCount { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
@@ -143,7 +143,6 @@ namespace UnityEngine
     {
         public static string dataPath { get; internal set; } = ".";
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isPlaying { get { return true; } }
         public static void Quit() { Host.QuitRequested = true; }
     }
 
@@ -247,15 +246,10 @@ namespace UnityEngine
         }
 
         public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 
     public static class Gizmos
     {
-        public static Color color { get; set; }
         public static void DrawLine(Vector3 from, Vector3 to) { }
     }
 }

@@ -73,8 +73,6 @@ namespace UnityEngine
             return (T)Instantiate((Object)original, position, rotation, parent);
         }
 
-        public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
-
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             return Runtime.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.m_Components).OfType<T>().ToArray();
@@ -130,7 +128,6 @@ namespace UnityEngine
         }
 
         public void SetActive(bool value) { Runtime.SetActive(this, value); }
-        public bool CompareTag(string other) { return tag == other; }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
@@ -211,19 +208,6 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                T found = t.gameObject.GetComponent<T>();
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return default(T);
-        }
-
         /// <summary>Finds an active object by name, or by a path of names from a root.</summary>
         public static GameObject Find(string name)
         {
@@ -235,11 +219,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Runtime.LiveObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
         }
 
         private static string PathOf(GameObject go)
@@ -264,8 +243,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-        public bool CompareTag(string other) { return m_GameObject.CompareTag(other); }
     }
 
     public class Behaviour : Component
@@ -287,7 +264,6 @@ namespace UnityEngine
         [NonSerialized] internal bool m_Started;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Runtime.StartCoroutine(this, routine); }
-        public void StopCoroutine(Coroutine routine) { Runtime.StopCoroutine(routine); }
     }
 
     public class ScriptableObject : Object
@@ -299,12 +275,6 @@ namespace UnityEngine
             Runtime.InitSerializedFields(instance);
             return instance;
         }
-    }
-
-    public enum Space
-    {
-        World,
-        Self
     }
 
     public class Transform : Component, IEnumerable
@@ -350,8 +320,6 @@ namespace UnityEngine
         }
 
         public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
-        public int childCount { get { return m_Children.Count; } }
-        public Transform GetChild(int index) { return m_Children[index]; }
 
         public Transform Find(string n)
         {
@@ -372,14 +340,12 @@ namespace UnityEngine
             set { localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-
         public Vector3 lossyScale
         {
             get { return m_Parent == null ? localScale : Vector3.Scale(m_Parent.lossyScale, localScale); }
         }
 
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
 
@@ -401,31 +367,7 @@ namespace UnityEngine
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-        }
-
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-
-        public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
-
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self)
-            {
-                localRotation = localRotation * q;
-            }
-            else
-            {
-                rotation = q * rotation;
-            }
-        }
-
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+        public void Translate(Vector3 translation) { position += TransformDirection(translation); }
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
@@ -433,9 +375,6 @@ namespace UnityEngine
             position = point + q * (position - point);
             rotation = q * rotation;
         }
-
-        public void LookAt(Vector3 worldPosition) { forward = worldPosition - position; }
-        public void LookAt(Transform target) { LookAt(target.position); }
     }
 
     [AttributeUsage(AttributeTargets.Field)]

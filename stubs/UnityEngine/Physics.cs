@@ -46,8 +46,6 @@ namespace UnityEngine
         /// <summary>The world axis-aligned box around the collider.</summary>
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
-        public Vector3 ClosestPoint(Vector3 position) { return bounds.ClosestPoint(position); }
-
         internal bool Live { get { return enabled && !m_Destroyed && gameObject.activeInHierarchy; } }
 
         /// <summary>Colliders that take part in contacts and casts (wheels and terrain do not).</summary>
@@ -175,7 +173,6 @@ namespace UnityEngine
         [SerializeField] private float m_Angle;
 
         public float angle { get { return m_Angle; } }
-        public float velocity { get { return useMotor ? motor.targetVelocity : 0; } }
 
         internal void Step(float dt)
         {
@@ -311,7 +308,7 @@ namespace UnityEngine
 
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-        public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
+        private Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
 
         internal IEnumerable<Collider> Colliders
         {
@@ -410,7 +407,7 @@ namespace UnityEngine
 
         public Vector3 ClosestPointOnBounds(Vector3 position) { return Bounds.ClosestPoint(position); }
 
-        public Vector3 GetPointVelocity(Vector3 worldPoint)
+        internal Vector3 GetPointVelocity(Vector3 worldPoint)
         {
             return velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass);
         }
@@ -421,8 +418,6 @@ namespace UnityEngine
     {
         public Vector3 point;
         public Vector3 normal;
-        public Collider thisCollider;
-        public Collider otherCollider;
     }
 
     public class Collision
@@ -432,7 +427,6 @@ namespace UnityEngine
         public Rigidbody rigidbody { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
         public ContactPoint[] contacts { get; internal set; }
-        public Vector3 relativeVelocity { get; internal set; }
     }
 
     public struct RaycastHit
@@ -447,7 +441,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int AllLayers = -1;
+        private const int AllLayers = -1;
         internal static readonly List<Collider> s_Colliders = new List<Collider>();
         internal static readonly List<Rigidbody> s_Bodies = new List<Rigidbody>();
         internal static readonly List<HingeJoint> s_Hinges = new List<HingeJoint>();
@@ -701,9 +695,8 @@ namespace UnityEngine
                 if (first != null)
                 {
                     body.transform.position += direction * firstDistance;
-                    Vector3 relative = body.velocity - (first.attachedRigidbody == null ? Vector3.zero : first.attachedRigidbody.velocity);
                     body.velocity = Vector3.zero;
-                    Collide(own[0], first, relative);
+                    Collide(own[0], first);
                 }
                 else
                 {
@@ -734,7 +727,6 @@ namespace UnityEngine
             }
             body.transform.position += Vector3.up * (ground - bounds.min.y);
             Vector3 v = body.velocity;
-            Vector3 relative = v;
             if (v.y < 0)
             {
                 v.y = 0;
@@ -748,11 +740,11 @@ namespace UnityEngine
             Collider own = body.Colliders.FirstOrDefault(c => c.Solid && !c.isTrigger);
             if (!wasGrounded && terrainCollider != null && own != null && terrainCollider.Live)
             {
-                Collide(own, terrainCollider, relative);
+                Collide(own, terrainCollider);
             }
         }
 
-        private static Collision MakeCollision(Collider other, Collider self, Vector3 point, Vector3 relative)
+        private static Collision MakeCollision(Collider other, Vector3 point)
         {
             Rigidbody otherBody = other.attachedRigidbody;
             return new Collision
@@ -760,16 +752,15 @@ namespace UnityEngine
                 collider = other,
                 rigidbody = otherBody,
                 gameObject = otherBody != null ? otherBody.gameObject : other.gameObject,
-                relativeVelocity = relative,
-                contacts = new[] { new ContactPoint { point = point, normal = Vector3.up, thisCollider = self, otherCollider = other } }
+                contacts = new[] { new ContactPoint { point = point, normal = Vector3.up } }
             };
         }
 
-        private static void Collide(Collider mover, Collider other, Vector3 relative)
+        private static void Collide(Collider mover, Collider other)
         {
             Vector3 point = other.bounds.ClosestPoint(mover.bounds.center);
-            SendBoth(mover, "OnCollisionEnter", MakeCollision(other, mover, point, relative));
-            SendBoth(other, "OnCollisionEnter", MakeCollision(mover, other, point, -relative));
+            SendBoth(mover, "OnCollisionEnter", MakeCollision(other, point));
+            SendBoth(other, "OnCollisionEnter", MakeCollision(mover, point));
         }
 
         /// <summary>To the collider's object and, when another, to its body's object.</summary>
@@ -947,7 +938,7 @@ namespace UnityEngine
             return m_Heights[y, x] * size.y;
         }
 
-        public float GetInterpolatedHeight(float x, float y)
+        internal float GetInterpolatedHeight(float x, float y)
         {
             float fx = Mathf.Clamp01(x) * (heightmapWidth - 1);
             float fy = Mathf.Clamp01(y) * (heightmapHeight - 1);

@@ -23,14 +23,12 @@ namespace UnityEngine
     public class Material : Object
     {
         public Color color = Color.white;
-        public Shader shader;
 
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
 
         public Material(Material source)
         {
             color = source.color;
-            shader = source.shader;
             name = source.name;
         }
     }
@@ -42,7 +40,6 @@ namespace UnityEngine
         public bool loop;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
     }
 
     public class Mesh : Object
@@ -56,9 +53,8 @@ namespace UnityEngine
             set { m_Vertices = (Vector3[])value.Clone(); }
         }
 
-        public int[] triangles = new int[0];
         public int vertexCount { get { return m_Vertices.Length; } }
-        public int blendShapeCount { get { return m_BlendShapes.Count; } }
+        internal int blendShapeCount { get { return m_BlendShapes.Count; } }
 
         public void AddBlendShapeFrame(string shapeName, float frameWeight, Vector3[] deltaVertices, Vector3[] deltaNormals, Vector3[] deltaTangents)
         {
@@ -73,7 +69,6 @@ namespace UnityEngine
             Mesh copy = new Mesh();
             copy.name = name;
             copy.m_Vertices = (Vector3[])m_Vertices.Clone();
-            copy.triangles = (int[])triangles.Clone();
             copy.m_BlendShapes.AddRange(m_BlendShapes);
             return copy;
         }
@@ -81,7 +76,6 @@ namespace UnityEngine
         public void Clear()
         {
             m_Vertices = new Vector3[0];
-            triangles = new int[0];
             m_BlendShapes.Clear();
         }
     }
@@ -131,7 +125,7 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled = true;
-        public Material[] sharedMaterials = new Material[0];
+        [SerializeField] private Material[] m_SharedMaterials = new Material[0];
         public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
         public bool receiveShadows = true;
         public bool motionVectors = true;
@@ -140,8 +134,8 @@ namespace UnityEngine
 
         public Material sharedMaterial
         {
-            get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; }
-            set { sharedMaterials = new[] { value }; }
+            get { return m_SharedMaterials.Length > 0 ? m_SharedMaterials[0] : null; }
+            set { m_SharedMaterials = new[] { value }; }
         }
 
         /// <summary>This renderer's own copies of its materials, made on first use.</summary>
@@ -151,18 +145,18 @@ namespace UnityEngine
             {
                 if (!m_Instanced)
                 {
-                    if (sharedMaterials.Length == 0)
+                    if (m_SharedMaterials.Length == 0)
                     {
-                        sharedMaterials = new[] { new Material((Shader)null) };
+                        m_SharedMaterials = new[] { new Material((Shader)null) };
                     }
-                    sharedMaterials = sharedMaterials.Select(m => m == null ? null : new Material(m)).ToArray();
+                    m_SharedMaterials = m_SharedMaterials.Select(m => m == null ? null : new Material(m)).ToArray();
                     m_Instanced = true;
                 }
-                return (Material[])sharedMaterials.Clone();
+                return (Material[])m_SharedMaterials.Clone();
             }
             set
             {
-                sharedMaterials = (Material[])value.Clone();
+                m_SharedMaterials = (Material[])value.Clone();
                 m_Instanced = true;
             }
         }
@@ -204,7 +198,6 @@ namespace UnityEngine
                         vertices[i] += deltas[i] * weight;
                     }
                 }
-                mesh.triangles = (int[])sharedMesh.triangles.Clone();
             }
             mesh.vertices = vertices;
         }
@@ -213,7 +206,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public Rect rect = new Rect(0, 0, 1, 1);
-        public float fieldOfView = 60;
+        private const float FieldOfView = 60;
         [NonSerialized] private float? m_Aspect;
 
         public static Camera main
@@ -225,8 +218,8 @@ namespace UnityEngine
             }
         }
 
-        public float pixelWidth { get { return rect.width * Screen.width; } }
-        public float pixelHeight { get { return rect.height * Screen.height; } }
+        private float pixelWidth { get { return rect.width * Screen.width; } }
+        private float pixelHeight { get { return rect.height * Screen.height; } }
 
         public float aspect
         {
@@ -238,7 +231,7 @@ namespace UnityEngine
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             Vector3 p = transform.InverseTransformPoint(position);
-            float half = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float half = Mathf.Tan(FieldOfView * 0.5f * Mathf.Deg2Rad);
             float depth = Mathf.Max(p.z, 1e-5f);
             float nx = p.x / (depth * half * aspect);
             float ny = p.y / (depth * half);

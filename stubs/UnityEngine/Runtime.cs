@@ -37,11 +37,7 @@ namespace UnityEngine
         internal bool m_Done;
     }
 
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1 : 0; } }
-    }
+    public class AsyncOperation : YieldInstruction { }
 
     internal static class Runtime
     {
@@ -703,10 +699,6 @@ namespace UnityEngine
             if (wait is Coroutine)
             {
                 return ((Coroutine)wait).m_Done;
-            }
-            if (wait is AsyncOperation)
-            {
-                return ((AsyncOperation)wait).isDone;
             }
             return true;
         }

@@ -16,7 +16,6 @@ namespace UnityEngine.Events
         [NonSerialized] private List<UnityAction> m_Listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { m_Listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { m_Listeners.Remove(call); }
 
         /// <summary>A listener on a destroyed object is not called.</summary>
         internal static bool Live(Delegate call)
@@ -43,7 +42,6 @@ namespace UnityEngine.Events
         [NonSerialized] private List<UnityAction<T0>> m_Listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { m_Listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { m_Listeners.Remove(call); }
 
         public void Invoke(T0 arg0)
         {
@@ -222,10 +220,6 @@ namespace UnityEngine.UI
     {
         public Color normalColor;
         public Color highlightedColor;
-        public Color pressedColor;
-        public Color disabledColor;
-        public float colorMultiplier;
-        public float fadeDuration;
 
         public static ColorBlock defaultColorBlock
         {
@@ -234,11 +228,7 @@ namespace UnityEngine.UI
                 return new ColorBlock
                 {
                     normalColor = Color.white,
-                    highlightedColor = new Color(0.96f, 0.96f, 0.96f),
-                    pressedColor = new Color(0.78f, 0.78f, 0.78f),
-                    disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f),
-                    colorMultiplier = 1,
-                    fadeDuration = 0.1f
+                    highlightedColor = new Color(0.96f, 0.96f, 0.96f)
                 };
             }
         }
