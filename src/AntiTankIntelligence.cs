@@ -173,6 +173,9 @@ public class AntiTankIntelligence : MonoBehaviour {
         if (Target != null && (Vector3.Distance(Target.transform.position, gameObject.transform.position) > OuterStrikingDistance))
             Target = null;
 
+        if (SoftTarget != null && !IsValidTarget(SoftTarget))
+            SoftTarget = null;
+
         // Once engaged, the mode never goes back to AtEase here.
         if (Target == null && NearEnemies.Length > 0) {
             BehaviourMode = BehaviourMode.Engaged;

@@ -230,11 +230,11 @@ public class ArtilleryIntelligence : MonoBehaviour {
 	
 	/// <summary>
 	/// Next's upper bound is exclusive, so the index is drawn from 0 to min(NearEnemyCount, count)
-	/// - 2. With 3 or more near enemies and a count of 3 it is 0 or 1. With one enemy both bounds
-	/// are 0, so index 0 is returned. Callers must ensure NearEnemies is not empty.
+	/// - 1. With 3 or more near enemies and a count of 3 it is 0, 1 or 2. With one enemy index 0 is
+	/// returned. Callers must ensure NearEnemies is not empty.
 	/// </summary>
 	public GameObject SelectNewTarget() {
-		int targetIndex = (RandomGen.Next (0, Math.Min (NearEnemyCount - 1, NearEnemies.Length - 1)));
+		int targetIndex = (RandomGen.Next (0, Math.Min (NearEnemyCount, NearEnemies.Length)));
 		GameObject newTarget = NearEnemies [targetIndex];
 		return newTarget;
 	}
@@ -250,6 +250,10 @@ public class ArtilleryIntelligence : MonoBehaviour {
 
 		if (Target != null && Vector3.Distance (Target.transform.position, this.gameObject.transform.position) > OuterStrikingDistance) {
 			Target = null;
+		}
+
+		if (SoftTarget != null && !IsValidTarget (SoftTarget)) {
+			SoftTarget = null;
 		}
 
 		if (Target == null && NearEnemies.Length > 0) {

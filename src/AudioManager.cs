@@ -96,8 +96,8 @@ public class AudioManager : MonoBehaviour
 
 	public void PlayNoMusic()
 	{
-		// Each Play method does nothing when that theme is already set, so calling it again never
-		// restarts the track.
+		// Each Play method does nothing when that theme is already set and its clip loaded, so
+		// calling it again never restarts the track.
 		if (this.MusicTheme != MusicTheme.NoMusic)
 		{
 			MusicAudioSource.Stop();
@@ -108,7 +108,7 @@ public class AudioManager : MonoBehaviour
 
 	public void PlayBattleMusic()
 	{
-		if (this.MusicTheme != MusicTheme.Battle)
+		if (this.MusicTheme != MusicTheme.Battle || MusicAudioSource.clip != this.BattleAudioClip)
 		{
 			PlayMusic(this.BattleAudioClip);
 			this.MusicTheme = MusicTheme.Battle;
@@ -117,7 +117,7 @@ public class AudioManager : MonoBehaviour
 
 	public void PlayMenuMusic()
 	{
-		if (this.MusicTheme != MusicTheme.MainMenu)
+		if (this.MusicTheme != MusicTheme.MainMenu || MusicAudioSource.clip != this.MenuAudioClip)
 		{
 			PlayMusic(this.MenuAudioClip);
 			this.MusicTheme = MusicTheme.MainMenu;
@@ -245,11 +245,20 @@ public class AudioManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The music volume from before the first of overlapping effects, and the restores still due.
+	/// </summary>
+	float UnduckedVolume;
+	int PendingRestores;
+
 	IEnumerator RestoreVolume(float length, float volume)
 	{
 		yield return new WaitForSeconds(length);
 
-		MusicAudioSource.volume = volume;
+		if (--PendingRestores == 0)
+		{
+			MusicAudioSource.volume = volume;
+		}
 	}
 
 	public void PlayClip(AudioClip clip)
@@ -257,12 +266,15 @@ public class AudioManager : MonoBehaviour
 		EffectsAudioSource.clip = clip;
 		EffectsAudioSource.Play();
 
-		float save = MusicAudioSource.volume;
-		// Ducks music to a quarter during an effect, then restores it after 60% of the clip's
-		// length. Overlapping clips save the already ducked volume.
-		MusicAudioSource.volume *= 0.25f;
+		if (PendingRestores++ == 0)
+		{
+			UnduckedVolume = MusicAudioSource.volume;
+		}
+		// Ducks music to a quarter during effects, then restores it after 60% of the length of the
+		// last clip still playing.
+		MusicAudioSource.volume = UnduckedVolume * 0.25f;
 
-		StartCoroutine(RestoreVolume(clip.length * 0.6f, save));
+		StartCoroutine(RestoreVolume(clip.length * 0.6f, UnduckedVolume));
 	}
 
 	void InitVolume()

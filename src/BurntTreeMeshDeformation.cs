@@ -18,7 +18,7 @@ public class BurntTreeMeshDeformation : MonoBehaviour, IMeshDeformation {
 	public Vector3 TrunkAnchor = new Vector3(0.0f, 0.0f, 0.0f);
 	public Vector3 TrunkDirection = new Vector3(0.0f, 1.0f, 0.0f);
 	public float TrunkShift = 0.0f;
-	public float DistortionScale;
+	public float DistortionScale = 1.0f;
 
 	public string DeformationName {
 		get {
@@ -52,8 +52,7 @@ public class BurntTreeMeshDeformation : MonoBehaviour, IMeshDeformation {
 
 		dir += trunk;
 
-		// DistortionScale 0 divides to infinity and gives NaN; it must be set nonzero when
-		// DistortionAmount is used.
+		// DistortionScale 0 divides to infinity and gives NaN, so it defaults to 1.
 		dir.x += Mathf.Sin((dir.y + dir.z) * Mathf.PI / DistortionScale) * DistortionAmount;
 		dir.y += Mathf.Sin((dir.x + dir.z) * Mathf.PI / DistortionScale) * DistortionAmount;
 		dir.z += Mathf.Sin((dir.x + dir.y) * Mathf.PI / DistortionScale) * DistortionAmount;

@@ -96,7 +96,6 @@ public class CannonSteeringController : MonoBehaviour, ICannonSteeringController
 		this.UseTargetDistance = false;
 		this.UseTargetVerticalAngle = false;
 		this.ConstantVerticalTurn = turn;
-		this.IsLocalTargetDirection = false;
 	}
 
 	// Set the target direction we should turn towards 

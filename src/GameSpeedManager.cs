@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 public class GameSpeedManager : MonoBehaviour
 {
     /// <summary>
-    /// Captured in Start, so they hold the values from when this manager first started.
+    /// Captured in Awake, so they hold the values from before this manager first changed them.
     /// </summary>
     private float OriginalFixedDeltaTime;
     private int OriginalTargetFrameRate;
@@ -173,7 +173,7 @@ public class GameSpeedManager : MonoBehaviour
         SetOriginalSpeed();
     }
 
-    private void Start()
+    private void Awake()
     {
         BackupSpeed();
     }

@@ -12,6 +12,7 @@ public class MeshDeformer : MonoBehaviour {
 	private GameObject CachedMeshObject;
 	private SkinnedMeshRenderer SkinnedMeshRenderer;
 	private Dictionary<string, float> LastWeights;
+	private string BlendMeshKey;
 
 	public float LastBlendUpdate = -1;
 
@@ -29,7 +30,8 @@ public class MeshDeformer : MonoBehaviour {
 
 	/// <summary>
 	/// Static, so objects with the same deformation names share meshes and indices across all
-	/// instances.
+	/// instances. Indices are keyed by the blend mesh's key and the name, as one name can sit in
+	/// meshes built from different sets.
 	/// </summary>
 	private static Dictionary<string, int> BlendShapeIndices;
 	private static Dictionary<string, Mesh> BlendMeshCache;
@@ -38,7 +40,7 @@ public class MeshDeformer : MonoBehaviour {
 	private void UpdateBlendShapes(){
         var renderer = SkinnedMeshRenderer;
         foreach(var deformation in MeshDeformations) {
-        	var shapeIndex = BlendShapeIndices[deformation.DeformationName];
+        	var shapeIndex = BlendShapeIndices[BlendMeshKey + ":" + deformation.DeformationName];
         	// Amount 0..1 maps to weight 0..100, clamped.
         	var shapeWeight = Mathf.Min(100.0f, Mathf.Max(0.0f, deformation.DeformationAmount * 100.0f));
 
@@ -134,6 +136,7 @@ public class MeshDeformer : MonoBehaviour {
 		foreach (var deformation in MeshDeformations.OrderBy(d => d.DeformationName).ToArray()){
 			key += "|" + deformation.DeformationName;
 		}
+		BlendMeshKey = key;
 
 		if (BlendMeshCache == null){
 			BlendMeshCache = new Dictionary<string, Mesh>();
@@ -173,7 +176,7 @@ public class MeshDeformer : MonoBehaviour {
         // deformation.
         foreach (var deformation in MeshDeformations){
         	var shapeIndex = m.GetBlendShapeIndex("deformation_" + count);
-        	BlendShapeIndices[deformation.DeformationName] = shapeIndex;
+        	BlendShapeIndices[key + ":" + deformation.DeformationName] = shapeIndex;
         	count++;
         }
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// Keeps one particle effect per root object on the chosen layers while it is in this trigger.
@@ -26,6 +27,11 @@ public class ParticleOnCollision : MonoBehaviour {
 	}
 
 	private void ParticleShift(GameObject other){
+		// An object destroyed or deactivated inside the trigger sends no exit, so its effect ends here.
+		if (other == null || !other.activeInHierarchy) {
+			ParticleEnd(other);
+			return;
+		}
 		if (ParticleSystems.ContainsKey(other.gameObject)) {
 			var instance = ParticleSystems[other.gameObject];
 			var otherRigidBody = other.GetComponent<Rigidbody>();
@@ -71,7 +77,7 @@ public class ParticleOnCollision : MonoBehaviour {
 
 	void UpdateParticles(){
 		// Runs each frame to keep effects on the contact point as bodies move.
-		foreach (var particleSystem in ParticleSystems){
+		foreach (var particleSystem in ParticleSystems.ToArray()){
 			ParticleShift(particleSystem.Key);
 		}
 	}

@@ -1,10 +1,33 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using System.Text.RegularExpressions;
 
 public class SaveManager : MonoBehaviour
 {
+    /// <summary>
+    /// Lets a save file bring back only the save classes and the types they hold.
+    /// </summary>
+    private class SaveBinder : SerializationBinder
+    {
+        private static readonly Type[] SaveTypes = {
+            typeof(SandboxSave), typeof(SpawnMap), typeof(SpawnMap.Entry), typeof(List<SpawnMap.Entry>),
+            typeof(SpawnableUnitIdent), typeof(GameTeam), typeof(UnitType), typeof(SaveGame), typeof(SaveGameTeam),
+            typeof(SaveGameUnit), typeof(SaveGameColor), typeof(ProgressSave), typeof(CampaignState),
+            typeof(GameTeam?), typeof(OptionsSave) };
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (Array.IndexOf(SaveTypes, type) < 0)
+                throw new SerializationException("Not a save type: " + typeName);
+            return type;
+        }
+    }
+
     private static GameObject _Instance;
     private static GameObject CreateSaveManager()
     {
@@ -122,6 +145,7 @@ public class SaveManager : MonoBehaviour
         {
             fileStream = File.Open(saveName + ".save", FileMode.Open);
             BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new SaveBinder();
             object deserialObject = formatter.Deserialize(fileStream);
             if(deserialObject.GetType() == typeof(SandboxSave))
             {
@@ -163,6 +187,7 @@ public class SaveManager : MonoBehaviour
         {
             fileStream = File.Open(saveName + ".progress", FileMode.Open);
             BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new SaveBinder();
             object deserialObject = formatter.Deserialize(fileStream);
             ProgressSave save = (ProgressSave)deserialObject;
             return save;
@@ -201,6 +226,7 @@ public class SaveManager : MonoBehaviour
         {
             fileStream = File.Open(saveName + ".options", FileMode.Open);
             BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new SaveBinder();
             object deserialObject = formatter.Deserialize(fileStream);
             OptionsSave save = (OptionsSave)deserialObject;
             return save;

@@ -241,7 +241,7 @@ public class SpawnMapEditor : MonoBehaviour {
             // Let's find the appropriate brush
             foreach (SpawnMapBrush br in brushes) {
                 // When more than one brush matches, the identifier compared without case decides
-                // which one is used.
+                // which one is used; without an identifier match the first one stays.
                 if (e.UnitIdent.TeamIdent == br.UnitIdent.TeamIdent && e.UnitIdent.UnitType == br.UnitIdent.UnitType) {
                     if (!found) {
                         found = true;
@@ -253,11 +253,15 @@ public class SpawnMapEditor : MonoBehaviour {
                             target = br;
                         } else {
                             found = true;
-                            target = null;
                         }
                     }
                 }
             }  
+
+            // A unit without a brush of its team and type is skipped.
+            if (target == null) {
+                continue;
+            }
 
             // Turns a centre back into a corner; (5, 7) with a 2 by 2 brush becomes (4, 6).
             int mx = Mathf.RoundToInt(e.X - target.Width / 2.0f);

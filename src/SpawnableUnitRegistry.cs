@@ -65,7 +65,6 @@ public class SpawnableUnitRegistry : MonoBehaviour
                 }else
                 {
                     alreadyFound = true;
-                    spawnable = null;
                 }
             }
         }

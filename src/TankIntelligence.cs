@@ -75,9 +75,9 @@ public class TankIntelligence : MonoBehaviour {
 
     public float OuterStrikingDistance {
         get {
-            // Min, not Max, so this value never exceeds StrikingDistance; a falloff above 1 has no
-            // effect here.
-            return StrikingDistance * Mathf.Min(1.0f, StrikingInverseFalloff );
+            // A target is dropped only beyond this larger distance, giving hysteresis against
+            // switching back and forth.
+            return StrikingDistance * Mathf.Max(1.0f, StrikingInverseFalloff );
         }
     }
 
@@ -506,9 +506,9 @@ public class TankIntelligence : MonoBehaviour {
         NearEnemies = NearEnemies.Where((GameObject g) => { return IsValidTarget(g); }).ToArray();
         
         if (NearEnemies.Length > 0) {
-            // Next's upper bound is exclusive; with NearEnemyCount 3 the pick is index 0 or 1 of
+            // Next's upper bound is exclusive; with NearEnemyCount 3 the pick is index 0, 1 or 2 of
             // the nearest, and with a single enemy it is always index 0.
-            int index = RandomGen.Next(0, System.Math.Min(NearEnemyCount - 1, NearEnemies.Length - 1));
+            int index = RandomGen.Next(0, System.Math.Min(NearEnemyCount, NearEnemies.Length));
             return NearEnemies[index];
         }
         return null;

@@ -41,18 +41,16 @@ public class TerrainController : MonoBehaviour {
     public void SetHeightMap(Vector3 position, float radius, DistanceFunc distFunc) {
         var td = Terrain.terrainData;
 
-        // The box is radius/2 on each side, but samples are kept by dist <= radius, so only the
-        // inner half of the radius can change.
-        var topLeft = WorldToHeightPosition(new Vector3(position.x - radius / 2, 0, position.z - radius / 2));
-        var bottomRight = WorldToHeightPosition(new Vector3(position.x + radius / 2, 0, position.z + radius / 2));
+        // The box is radius on each side, and samples in it are kept by dist <= radius.
+        var topLeft = WorldToHeightPosition(new Vector3(position.x - radius, 0, position.z - radius));
+        var bottomRight = WorldToHeightPosition(new Vector3(position.x + radius, 0, position.z + radius));
 
-        // Floor and ceil widen the box to whole samples; nothing clamps them to the heightmap, so
-        // a point near an edge gives indices outside it.
-        int startX = Mathf.FloorToInt(topLeft.x);
-        int startZ = Mathf.FloorToInt(topLeft.z);
+        // Floor and ceil widen the box to whole samples, clamped to the heightmap near its edges.
+        int startX = Mathf.Max(0, Mathf.FloorToInt(topLeft.x));
+        int startZ = Mathf.Max(0, Mathf.FloorToInt(topLeft.z));
 
-        int endX = Mathf.CeilToInt(bottomRight.x);
-        int endZ = Mathf.CeilToInt(bottomRight.z);
+        int endX = Mathf.Min(td.heightmapWidth - 1, Mathf.CeilToInt(bottomRight.x));
+        int endZ = Mathf.Min(td.heightmapHeight - 1, Mathf.CeilToInt(bottomRight.z));
 
         // GetHeights returns [z, x], so the loop writes heights[z - startZ, x - startX].
         var heights = td.GetHeights(startX, startZ, endX - startX + 1, endZ - startZ + 1);

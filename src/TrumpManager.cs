@@ -266,7 +266,7 @@ public class TrumpManager : MonoBehaviour {
     /// <summary>
     /// Builds per-UnitType counts for one team. UnitsUsed is okay plus immobilized plus killed for
     /// that type, while armour and damage are summed over all of the team's units regardless of
-    /// type.
+    /// type. Destroyed units are left out.
     /// </summary>
     private void GatherTeamStats(GameTeam team, GameTeam opponent) {
         var teamStats = new GamePlayTeamStats();
@@ -278,16 +278,16 @@ public class TrumpManager : MonoBehaviour {
 
         // Every UnitType gets an entry, which is zero when the team has no unit of that type.
         foreach (UnitType unitType in Enum.GetValues(typeof(UnitType))) {
-            var okayUnits = TeamUsed[team].Where(g => GetIsOkay(g, unitType)).Count();
-            var immobilizedUnits = TeamLeft[team].Where(g => GetImmobilized(g, unitType)).Count();
-            var killedUnits = TeamLeft[team].Where(g => GetIsKilled(g, unitType)).Count();
+            var okayUnits = TeamUsed[team].Where(g => g != null && GetIsOkay(g, unitType)).Count();
+            var immobilizedUnits = TeamLeft[team].Where(g => g != null && GetImmobilized(g, unitType)).Count();
+            var killedUnits = TeamLeft[team].Where(g => g != null && GetIsKilled(g, unitType)).Count();
             teamStats.UnitsOkay[unitType] = okayUnits;
             teamStats.UnitsImmobilized[unitType] = immobilizedUnits;
             teamStats.UnitsKilled[unitType] = killedUnits;
             teamStats.UnitsUsed[unitType] = okayUnits + immobilizedUnits + killedUnits;
 
-            float totalArmour = TeamUsed[team].Select(g => GetTotalArmour(g)).Sum();
-            float totalDamage = TeamUsed[team].Select(g => GetTotalDamage(g)).Sum();
+            float totalArmour = TeamUsed[team].Where(g => g != null).Select(g => GetTotalArmour(g)).Sum();
+            float totalDamage = TeamUsed[team].Where(g => g != null).Select(g => GetTotalDamage(g)).Sum();
             teamStats.TotalArmour = totalArmour;
             teamStats.TotalDamage = totalDamage;
         }

@@ -88,7 +88,7 @@ public class AITests
         Unit(GameTeam.TeamBlue, UnitType.AntiTank, new Vector3(30, 0, 30)).GetComponent<AntiTankIntelligence>().enabled = false;
         Unit(GameTeam.TeamBlue, UnitType.AntiTank, new Vector3(-30, 0, 30)).GetComponent<AntiTankIntelligence>().enabled = false;
         TankIntelligence ai = tank.GetComponent<TankIntelligence>();
-        ai.NearEnemyCount = 2;
+        ai.NearEnemyCount = 1;
         Host.RunFor(1.1f);
         Assert.Same(heavy, ai.Target);
         Assert.Equal(TankStrategy.Follow, ai.CurrentStrategy);

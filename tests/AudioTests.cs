@@ -7,7 +7,7 @@ using Xunit;
 public class AudioTests
 {
     [Fact]
-    public void TheOptionsSlidersChangeAndSaveVolumesThatShowAgainAfterARestartAndAnEffectDucksTheMusic()
+    public void TheOptionsSlidersChangeAndSaveVolumesThatShowAgainAfterARestartAndEffectsDuckTheMusicUntilTheLastEnds()
     {
         World.StartIn("Sandbox");
         string dataPath = Application.dataPath;
@@ -33,6 +33,9 @@ public class AudioTests
         Program.Press("PlayEffect");
         Assert.Equal("Effect", audio.EffectsAudioSource.clip.name);
         Assert.True(audio.EffectsAudioSource.isPlaying);
+        Assert.Equal(0.08f, audio.MusicAudioSource.volume, 3);
+        Host.RunFor(0.5f);
+        Program.Press("PlayEffect");
         Assert.Equal(0.08f, audio.MusicAudioSource.volume, 3);
         Host.RunFor(1.1f);
         Assert.Equal(0.08f, audio.MusicAudioSource.volume, 3);

@@ -216,5 +216,10 @@ public class BattleTests
         World.WaitFor("Sandbox");
         Assert.Equal(1, Time.timeScale);
         Assert.Equal(0.02f, Time.fixedDeltaTime);
+
+        World.Grid(Vector3.zero, 10, 10, 1, "Environment");
+        seeker = new GameObject("Seeker").AddComponent<Seeker>();
+        GameSpeedManager.Instance.StartPath(seeker, seeker.GetNewPath(Vector3.zero, Vector3.forward * 5), p => called++);
+        Assert.Equal(0.02f, Time.fixedDeltaTime);
     }
 }

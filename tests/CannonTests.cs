@@ -114,6 +114,7 @@ public class CannonTests
         Host.RunFor(5);
         Assert.True(Vector3.Angle(turn.CannonDirection, Vector3.back) < 1);
         cannon.SetLocalTargetDirection(Vector3.forward);
+        cannon.SetConstantVerticalTurn(0);
         Host.RunFor(5);
         Assert.True(Vector3.Angle(turn.CannonDirection, Vector3.right) < 1);
         Assert.True(cannon.IsTargetVisible(new Vector3(30, 0, 0)));

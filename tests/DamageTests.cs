@@ -274,5 +274,12 @@ public class DamageTests
         Assert.False(smoke.GetComponent<ParticleSystem>().isPlaying);
         Host.RunFor(3);
         Assert.True(smoke == null);
+
+        tank.transform.position = new Vector3(0, 0, -6);
+        Host.Frames(2);
+        smoke = Object.FindObjectsOfType<ParticleSystem>().Single(p => p.name == "Smoke(Clone)").transform;
+        Object.Destroy(tank);
+        Host.Frames(2);
+        Assert.False(smoke.GetComponent<ParticleSystem>().isPlaying);
     }
 }

@@ -192,6 +192,19 @@ public class SandboxTests
         Assert.Equal(new[] { UnitType.AntiTank, UnitType.LandMine }, manager.BlueSandboxMapEditor.Units.Select(u => u.Brush.UnitIdent.UnitType));
         Assert.Single(World.Find<SpawnMapPainter>("RedMap").transform);
         Assert.Equal(2, World.Find<SpawnMapPainter>("BlueMap").transform.Cast<Transform>().Count());
+
+        SpawnMapBrush heavy = manager.Brushes[2].Brush;
+        SpawnMapBrush other = ScriptableObject.CreateInstance<SpawnMapBrush>();
+        other.UnitIdent = new SpawnableUnitIdent { TeamIdent = GameTeam.TeamRed, UnitType = UnitType.HeavyTank, UnitIdent = "Other" };
+        SpawnMap map = manager.RedSandboxMapEditor.ToSpawnMap();
+        manager.RedSandboxMapEditor.FromSpawnMap(map, new[] { other, heavy, other });
+        Assert.Same(heavy, manager.RedSandboxMapEditor.Units.Single().Brush);
+        manager.RedSandboxMapEditor.FromSpawnMap(map, new SpawnMapBrush[0]);
+        Assert.Empty(manager.RedSandboxMapEditor.Units);
+        SpawnableUnit otherUnit = ScriptableObject.CreateInstance<SpawnableUnit>();
+        otherUnit.UnitIdent = other.UnitIdent;
+        SpawnableUnitRegistry.Instance.RegisterSpawnable(otherUnit);
+        Assert.Same(manager.Brushes[2].Unit, SpawnableUnitRegistry.Instance.FindSpawnable(heavy.UnitIdent));
     }
 
     [Fact]
@@ -225,5 +238,13 @@ public class SandboxTests
         Assert.Equal(11.5f, save.RedMap.Units[0].X);
         Assert.All(save.RedMap.Units, u => Assert.Equal(GameTeam.TeamRed, u.UnitIdent.TeamIdent));
         Assert.Equal(50, save.RedMap.Width);
+
+        using (FileStream stream = File.Create(file + "List.save"))
+        {
+#pragma warning disable SYSLIB0011
+            new BinaryFormatter().Serialize(stream, new System.Collections.Generic.List<string> { "not a save" });
+#pragma warning restore SYSLIB0011
+        }
+        Assert.Throws<System.Runtime.Serialization.SerializationException>(() => SaveManager.Instance.LoadSandbox(file + "List"));
     }
 }

@@ -33,7 +33,8 @@ public class TerrainTests
         TerrainData data = terrain.GetComponent<Terrain>().terrainData;
         Assert.Equal(8, data.GetHeight(45, 32), 2);
         Assert.Equal(10 - 2 * Mathf.Cos(200 / 64f / 10 * Mathf.PI / 2), data.GetHeight(46, 32), 2);
-        Assert.Equal(0, Ground(new Vector3(52, 0, 0)), 3);
+        Assert.Equal(10 - 2 * Mathf.Cos(3 * 200 / 64f / 10 * Mathf.PI / 2), data.GetHeight(48, 32), 2);
+        Assert.Equal(0, Ground(new Vector3(53.125f, 0, 0)), 3);
 
         Object.Destroy(terrain.GetComponent<TerrainController>());
         Host.Frame();
@@ -41,7 +42,7 @@ public class TerrainTests
     }
 
     [Fact]
-    public void TheHeightMapFlattensAndShiftsAndRefusesRegionsOffTheMap()
+    public void TheHeightMapFlattensAndShiftsUpToItsEdges()
     {
         GameObject terrain = Field();
         TerrainController controller = terrain.GetComponent<TerrainController>();
@@ -50,7 +51,8 @@ public class TerrainTests
         controller.ShiftHeightMap(Vector3.zero, 8, -1);
         Assert.Equal(2, Ground(Vector3.zero), 2);
         Assert.Equal(0, Ground(new Vector3(20, 0, 20)), 2);
-        Assert.Throws<System.ArgumentException>(() => controller.SetHeightMap(new Vector3(99, 0, 0), 8, 3));
+        controller.SetHeightMap(new Vector3(99, 0, 0), 8, 3);
+        Assert.Equal(3, Ground(new Vector3(99, 0, 0)), 2);
     }
 
     [Fact]
@@ -169,9 +171,15 @@ public class TerrainTests
         Vector3 expected = box.vertices[1] + deformation.ComputeDeformation(1, box.vertices[1]) * 0.5f;
         Assert.True(Vector3.Distance(expected, baked.vertices[1]) < 1e-4f);
 
+        GameObject other = new GameObject("Other");
+        other.AddComponent<MeshFilter>().sharedMesh = box;
+        other.AddComponent<WreckMeshDeformation>();
+        other.AddComponent<WreckMeshDeformation>()._DeformationName = name;
+        other.AddComponent<MeshDeformer>();
         deformation._DeformationAmount = 1;
         Host.Frame();
         Assert.True(skinned.enabled);
+        Assert.Equal(100, skinned.GetBlendShapeWeight(0));
         Assert.False(wrecks[0].transform.Cast<Transform>().First().gameObject.activeSelf);
     }
 
@@ -191,7 +199,6 @@ public class TerrainTests
         Assert.Equal(second.ComputeDeformation(0, p), deltas[0]);
 
         BurntTreeMeshDeformation burnt = go.AddComponent<BurntTreeMeshDeformation>();
-        burnt.DistortionScale = 1;
         Assert.Equal(-0.66f, burnt.ComputeDeformation(0, new Vector3(1, 0, 0)).x, 3);
         Assert.Equal(new Vector3(-4, 0, 0), burnt.ComputeDeformation(0, new Vector3(5, 3, 0)));
 
