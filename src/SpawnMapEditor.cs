@@ -251,8 +251,6 @@ public class SpawnMapEditor : MonoBehaviour {
                             // It's this one! :D
                             found = true;
                             target = br;
-                        } else {
-                            found = true;
                         }
                     }
                 }

@@ -62,9 +62,6 @@ public class SpawnableUnitRegistry : MonoBehaviour
                 {
                     alreadyFound = true;
                     spawnable = el;
-                }else
-                {
-                    alreadyFound = true;
                 }
             }
         }
