@@ -23,8 +23,8 @@ public class BulletCollisionController : MonoBehaviour
         {
             comp.OnBulletCollision(collision);
         }
-        var comps2 = gameObject.GetComponents<IBulletCollisionListener>();
-        foreach (var comp in comps2)
+        var ownComps = gameObject.GetComponents<IBulletCollisionListener>();
+        foreach (var comp in ownComps)
         {
             comp.OnBulletCollision(collision);
         }

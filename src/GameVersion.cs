@@ -6,17 +6,17 @@ public class GameVersion {
     /// <summary>
     /// The assembly version is read once and cached.
     /// </summary>
-    public static string _VersionName = null;
+    public static string _VersionNumber = null;
 
     private GameVersion() {
     }
 
     public static string VersionNumber {
         get {
-            if (_VersionName == null) {
-                _VersionName = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            if (_VersionNumber == null) {
+                _VersionNumber = Assembly.GetExecutingAssembly().GetName().Version.ToString();
             }
-            return _VersionName;
+            return _VersionNumber;
         }
     }
 }

@@ -115,18 +115,18 @@ public class PreviewPanelLoader : MonoBehaviour
 			content += "Landmine\n";
 		}
 
-		var undDmgCtrl = CurrentPreview.GetComponent<UnitDamageController>();
-		if (undDmgCtrl != null)
+		var damageController = CurrentPreview.GetComponent<UnitDamageController>();
+		if (damageController != null)
 		{
 			header += "Armour:\n";
 
-			content += Mathf.RoundToInt(undDmgCtrl.Armour) + "\n";
+			content += Mathf.RoundToInt(damageController.Armour) + "\n";
 		}
 		
-		var firePerc = CurrentPreview.GetComponent<CannonFireController>();
-		if (firePerc != null)
+		var fireController = CurrentPreview.GetComponent<CannonFireController>();
+		if (fireController != null)
 		{
-			var bulletPrefab = firePerc.BulletPrefab;
+			var bulletPrefab = fireController.BulletPrefab;
 			// A bullet may carry direct and explosion damage, and each one adds its own row.
 			var dmgBullet = bulletPrefab.GetComponent<AddDamageOnBulletCollision>();
 			if (dmgBullet != null)
@@ -148,7 +148,7 @@ public class PreviewPanelLoader : MonoBehaviour
 			header += "Fire RPM:\n";
 
 			// convert seconds to RPM
-			content += Mathf.RoundToInt(60.0f / firePerc.ReloadTime) + "\n";
+			content += Mathf.RoundToInt(60.0f / fireController.ReloadTime) + "\n";
 		}
 
 		// Damage the unit itself deals by exploding, such as a land mine.

@@ -271,8 +271,8 @@ public class TerrainTreeController : MonoBehaviour {
     }
 
     private void OnDestroy() {
-        var td = Terrain;
-        td.terrainData.treeInstances = OldTreeInstances;
+        var terrain = Terrain;
+        terrain.terrainData.treeInstances = OldTreeInstances;
     }
 
     private void Awake() {

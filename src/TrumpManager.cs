@@ -89,10 +89,10 @@ public class TrumpManager : MonoBehaviour {
             return false;
         }
 
-        var damageController = g.GetComponent<IDeathController>();
+        var deathController = g.GetComponent<IDeathController>();
         var unitClass = g.GetComponent<IUnitClass>();
         
-        return (damageController == null || !damageController.IsDead) && 
+        return (deathController == null || !deathController.IsDead) && 
             (unitClass == null || unitClass.UnitType != UnitType.LandMine);
     }
 

@@ -42,10 +42,10 @@ public class UnitCollisionController : MonoBehaviour, IWheelCollisionListener {
 	/// this object's size.
 	/// </summary>
 	private void CreateSubcollider(){
-		var tmp = (GameObject) Instantiate(SubcolliderPrefab, gameObject.transform);
-		tmp.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
-		tmp.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
-		tmp.AddComponent<UnitCollisionSubcolliderController>();
+		var subcollider = (GameObject) Instantiate(SubcolliderPrefab, gameObject.transform);
+		subcollider.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+		subcollider.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
+		subcollider.AddComponent<UnitCollisionSubcolliderController>();
 	}
 
 	private void StartSubcollider(){
