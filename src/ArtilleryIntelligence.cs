@@ -234,9 +234,8 @@ public class ArtilleryIntelligence : MonoBehaviour {
 	/// returned. Callers must ensure NearEnemies is not empty.
 	/// </summary>
 	public GameObject SelectNewTarget() {
-		int targetIndex = (RandomGen.Next (0, Math.Min (NearEnemyCount, NearEnemies.Length)));
-		GameObject newTarget = NearEnemies [targetIndex];
-		return newTarget;
+		int targetIndex = RandomGen.Next (0, Math.Min (NearEnemyCount, NearEnemies.Length));
+		return NearEnemies [targetIndex];
 	}
 
 	/// <summary>

@@ -28,7 +28,7 @@ public class ExplosionForceOnExplosion : MonoBehaviour, IExplosionListener {
 	        if (rb) {
 	        	// Upwards modifier 1 lifts the apparent origin one unit below the position, so
 	        	// bodies are also thrown up.
-	        	hit.attachedRigidbody.AddExplosionForce(Force, position, Radius, 1.0F, ForceMode.Impulse);
+	        	rb.AddExplosionForce(Force, position, Radius, 1.0F, ForceMode.Impulse);
 	        }
 	    }
 	}

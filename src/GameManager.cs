@@ -1168,7 +1168,7 @@ public class GameManager : MonoBehaviour
     private GameObject CreateMapObject()
     {
         GameObject mapObject = new GameObject();
-        SpawnMapEditor editor = mapObject.AddComponent<SpawnMapEditor>();
+        mapObject.AddComponent<SpawnMapEditor>();
         // Parenting to the manager keeps the map objects alive through scene loads along with the
         // manager.
         mapObject.transform.parent = transform;

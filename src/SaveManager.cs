@@ -189,8 +189,7 @@ public class SaveManager : MonoBehaviour
             BinaryFormatter formatter = new BinaryFormatter();
             formatter.Binder = new SaveBinder();
             object deserialObject = formatter.Deserialize(fileStream);
-            ProgressSave save = (ProgressSave)deserialObject;
-            return save;
+            return (ProgressSave)deserialObject;
         }
         catch(System.Exception)
         {
@@ -228,8 +227,7 @@ public class SaveManager : MonoBehaviour
             BinaryFormatter formatter = new BinaryFormatter();
             formatter.Binder = new SaveBinder();
             object deserialObject = formatter.Deserialize(fileStream);
-            OptionsSave save = (OptionsSave)deserialObject;
-            return save;
+            return (OptionsSave)deserialObject;
         }
         catch(System.Exception)
         {

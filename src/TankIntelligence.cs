@@ -188,10 +188,9 @@ public class TankIntelligence : MonoBehaviour {
         }
         else {
             Vector3 directionToTarget = (hisPosition - myPosition).normalized;
-            float distance = Vector3.Distance(hisPosition, myPosition);
             // Aims short of the target by 95% of followDistance; e.g. distance 100 and follow 50
             // gives a point 52.5 units ahead. Clamped at 0 so it never overshoots.
-            Vector3 newTargetPosition = myPosition + (directionToTarget * Mathf.Max(0,distance - followDistance * 0.95f));
+            Vector3 newTargetPosition = myPosition + (directionToTarget * Mathf.Max(0,targetDistance - followDistance * 0.95f));
             steeringController.SetTargetPosition(newTargetPosition);
         }
     }

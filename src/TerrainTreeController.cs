@@ -148,7 +148,7 @@ public class TerrainTreeController : MonoBehaviour {
 
     public void OnTerrainCollision(GameObject g, Vector3 position) {
         // add real trees
-        var trees = AddRealTrees(position);
+        AddRealTrees(position);
     }
 
     private void TouchHeightMap() {

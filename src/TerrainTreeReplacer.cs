@@ -31,14 +31,11 @@ public class TerrainTreeReplacer : MonoBehaviour {
             var oldTreePrefab = prototype.prefab;
 
             // iterate through all replacements to find out whether this prototype should be replaced
-            TreeInstance newTreeInstance;
-
             int oldPrototypeIndex = -1, newPrototypeIndex = -1;
 
             // The first matching replacement wins; later entries with the same Source are ignored.
             foreach (var replacement in Replacements) {
                 if (replacement.Source == oldTreePrefab) {
-                    newTreeInstance = treeInstance;
                     oldPrototypeIndex = treeInstance.prototypeIndex;
 
                     // Dest must already be one of the terrain's prototypes; no new prototype is

@@ -30,7 +30,7 @@ public class UnitDamageController : MonoBehaviour, IDamageable {
 		if (Damage >= ImmobilizeDamage - 0.01) {
 			var immobilizable = Immobilizable;
 			if (immobilizable != null) {
-				Immobilizable.Immobilize();
+				immobilizable.Immobilize();
 			}
 		}
 	}
