@@ -30,7 +30,7 @@ public class BannerOnWinning : MonoBehaviour, ITrumpListener {
         } else {
             if (stats.Winner.Value == mgr.CampaignState.Team) {
                 // Beating level 5 gets the completion message instead of a plain victory.
-                if (mgr.CampaignState.CurrentLevel == 5) {
+                if (mgr.CampaignState.CurrentLevel == GameManager.CampaignLevelCount) {
                     text.text = "Congrats! You completed pre-alpha!";
                     text.color = Color.yellow;
                 } else {
