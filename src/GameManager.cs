@@ -540,7 +540,7 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// This is similar to the ScceneState but the game had to be
+    /// This is similar to the SceneState but the game had to be
     /// able to indicate when a scene is loading in case new data
     /// is needed while the scene is being loaded.
     /// </summary>

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// Causes a tree to fall when an IExplode event is triggered on this object.
+// Causes a tree to fall when an explosion is reported to this object.
 public class TreeFallOnExplosion : MonoBehaviour, IExplosionListener {
 	void IExplosionListener.OnExplosion (Vector3 position) {
 		// Requires an ITreeFallController on the same object.
